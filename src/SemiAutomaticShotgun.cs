@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class SemiAutomaticShotgun : Weapon
+{
+	
+	public override bool fire() {
+		if (clipAmmo < 1 && ammo > 0) {
+			GameManager.gameShell.localPlayer.GetComponent<WeaponControl>().reload();
+			return false;
+		}
+		if (clipAmmo < 1) {
+			return false;
+		}
+
+		Vector3 direction = GameManager.gameShell.localCamera.forward;
+		int hits = 0;
+		Transform lastHit = null;
+		
+		for (int i = 0; i < 5; i++) {
+			// Inaccuracy
+			direction.x += Random.Range(-recoil / 400, recoil / 400);
+			direction.y += Random.Range(-recoil / 400, recoil / 400);
+			direction.z += Random.Range(-recoil / 400, recoil / 400);
+			Ray ray = new Ray(GameManager.gameShell.localCamera.transform.position, direction);
+
+			Transform shootObject;
+			Vector3 shootHit;
+			shootObject = FindClosestHitObject(ray, out shootHit, (int)range);
+			if (shootObject != null && shootObject.GetComponent<Health>() != null) {
+				if (shootObject.GetComponent<Health>().team != GameManager.gameShell.playerTeam) {
+					if (shootObject.tag.Equals("Player")) {
+						shootObject.GetComponent<Health>().redTimer = 0;
+						lastHit = shootObject;
+						hits++;
+					}
+				} else {
+					GameManager.sendMessage("You cannot shoot teammates.");
+				}
+			}
+		}
+		// Show damage done
+		if (hits > 0) {
+			lastHit.GetComponent<PhotonView>().RPC("takeDamage", lastHit.GetComponent<PhotonView>().owner, damage * hits, PhotonNetwork.playerName);
+		}
+		GameManager.crosshair.add(recoil);
+		clipAmmo--;
+		return true;
+	}
+
+	public override bool reload() {
+		// Out of ammo
+		if (ammo < 1) {
+			return false;
+		}
+		if (clipAmmo == clipSize) {
+			return false;
+		}
+		clipAmmo++;
+		ammo--;
+		return true;
+	}
+	
+
+
+}

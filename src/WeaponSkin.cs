@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WeaponSkin : MonoBehaviour {
+
+	public string name;
+	public Texture[] textures;
+
+}
