@@ -7,6 +7,8 @@ public class MainMenu : MonoBehaviour {
 
 
     public GameObject freeCoins;
+    // The time service answers this address with the current Unix time in seconds.
+    public string timeAddress = "http://203.0.113.10/pixel_warfare/time.php";
     public bool loading = true;
     public int time = 0;
     public int oldTime = 0;
@@ -54,7 +56,7 @@ public class MainMenu : MonoBehaviour {
 
     IEnumerator getTime()
     {
-        WWW req = new WWW("http://203.0.113.10/pixel_warfare/time.php");
+        WWW req = new WWW(timeAddress);
         yield return req;
         Util.processMessage();
 
