@@ -299,13 +299,16 @@ public class Saving : MonoBehaviour {
         setValue("weapons", weapons);
         setValue("characters", skins);
         StreamWriter writer = new StreamWriter(savePath);
+        string data = string.Empty;
         foreach (SaveValue sv in values)
         {
             if (!sv.key.Equals("weapons") || !sv.key.Equals("characters") || !sv.key.Equals("name"))
             {
-                writer.Write(base64Encode(sv.key + "=" + sv.value + "/"));
+                data += sv.key + "=" + sv.value + "/";
             }
         }
+        // The whole text is encoded once, since loadGame decodes the file in one piece.
+        writer.Write(base64Encode(data));
         writer.Close();
         writer = new StreamWriter(savePath2);
         writer.Write(generateChecksum());
