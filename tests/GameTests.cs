@@ -7,11 +7,11 @@ public class GameTests
 {
     static Transform Me { get { return GameManager.gameShell.localPlayer; } }
 
-    /// <summary>Alice's profile, then the Office map: the match is on.</summary>
+    /// <summary>Alice's profile, then the Office map: the match starts on the last frame of these commands.</summary>
     static Play Match()
     {
         Play p = Play.Profile();
-        p.Do("tap Play", "tap Office", "wait 0.2");
+        p.Do("tap Play", "tap Office", "wait 0.06");
         return p;
     }
 
@@ -39,5 +39,279 @@ public class GameTests
         WeaponControl weapons = Me.GetComponent<WeaponControl>();
         Assert.Equal(0, weapons.weaponIndex);
         Assert.True(weapons.currentWeapon is AutomaticWeapon && weapons.currentWeapon.gameObject.activeSelf);
+    }
+
+    static T Find<T>(string name) { return GameObject.Find(name).GetComponent<T>(); }
+
+    /// <summary>In a match, with Bob's dropped weapon picked up into slot 1; Bob stands just ahead.</summary>
+    static Play Armed(string weapon)
+    {
+        Play p = Match();
+        p.Do("join Bob 2 " + weapon + " Glock", "drop Bob", "drag Joystick 100 0", "wait 0.8", "release Joystick", "wait 0.1", "tap Pickup", "wait 1");
+        return p;
+    }
+
+    static int Count(string text, string part) { return text.Split(part).Length - 1; }
+
+    [Fact]
+    public void G2_TheClockRunsFiveMinutesThenTheMatchEndsOnPoints()
+    {
+        Play p = Match();
+        Assert.Contains("TimeLeft: 04:59", p.Do("wait 1", "screen"));
+        Assert.Contains("TimeLeft: 03:59", p.Do("wait 60", "screen"));
+        string screen = p.Do("wait 239", "screen");
+        Assert.Contains("Winner: Tie!", screen);
+        Assert.Contains("GoldEarned: +5 Match Tie\n+2 Most Kills", screen);
+        Assert.Contains("RankEarned: +4 Match Tie", screen);
+
+        p = Match();
+        p.Do("score Alice 3 0", "join Bob 2", "hit Bob 100", "wait 5", "tap RespawnBtn2");
+        screen = p.Do("wait 300", "screen");
+        Assert.Contains("Winner: <color=#FF1F1FFF>Red Team</color> wins!", screen);
+        Assert.Contains("GoldEarned: +6 Match Win", screen);
+    }
+
+    [Fact]
+    public void G3_TheAutomaticFiresWhileHeldAndDamageGoesToTheTargetsOwner()
+    {
+        Play p = Match();
+        string sent = p.Do("join Bob 2", "press FireBtn", "wait 0.5");
+        Assert.True(GameManager.crosshair.factor > 10);
+        sent += p.Do("wait 0.5", "release FireBtn");
+        Assert.Equal(19, Me.GetComponent<WeaponControl>().currentWeapon.clipAmmo);
+        Assert.Equal(2, Count(sent, ", Alice) -> Bob"));
+        Assert.Contains("RPC takeDamage(25, Alice) -> Bob", sent);
+
+        string chat = p.Do("leave Bob", "join Carl 1", "wait 1", "press FireBtn", "wait 0.1", "release FireBtn", "screen");
+        Assert.Contains("ChatLine0: You cannot shoot teammates.", chat);
+        Assert.DoesNotContain("takeDamage", chat);
+    }
+
+    [Fact]
+    public void G3_TheSemiAutomaticFiresOnceAPressAndAnEmptyClipReloadsOrTurnsRed()
+    {
+        Play p = Match();
+        p.Do("tap Slot2", "wait 1", "press FireBtn", "wait 1", "release FireBtn", "press FireBtn", "release FireBtn");
+        Weapon glock = Me.GetComponent<WeaponControl>().currentWeapon;
+        Assert.Equal(10, glock.clipAmmo);
+        glock.clipAmmo = 0;
+        p.Do("wait 0.5", "press FireBtn", "release FireBtn");
+        Assert.Equal(new[] { 12, 24 }, new[] { glock.clipAmmo, glock.ammo });
+        glock.clipAmmo = 1;
+        glock.ammo = 0;
+        p.Do("wait 2", "press FireBtn", "release FireBtn");
+        Assert.Equal(Color.red, Find<Text>("Slot2Ammo").color);
+    }
+
+    [Fact]
+    public void G3_TheSniperAndBothShotgunsHitWithTheirDamage()
+    {
+        Assert.Contains("RPC takeDamage(90, Alice) -> Bob", Armed("Barrett").Do("press FireBtn", "release FireBtn"));
+        Assert.Contains("RPC takeDamage(60, Alice) -> Bob", Armed("Remington").Do("press FireBtn", "release FireBtn"));
+        Assert.Contains("RPC takeDamage(40, Alice) -> Bob", Armed("AA12").Do("press FireBtn", "wait 0.1", "release FireBtn"));
+    }
+
+    [Fact]
+    public void G4_TappingTheActiveSlotReloads()
+    {
+        Play p = Match();
+        Weapon scar = Me.GetComponent<WeaponControl>().currentWeapon;
+        p.Do("press FireBtn", "wait 0.4", "release FireBtn", "wait 0.2");
+        int fired = 30 - scar.clipAmmo;
+        p.Do("tap Slot1", "wait 2.1", "tap Slot1");
+        Assert.Equal(new[] { 30, 90 - fired }, new[] { scar.clipAmmo, scar.ammo });
+        scar.clipAmmo = 10;
+        scar.ammo = 5;
+        p.Do("tap Slot1", "wait 2.1", "tap Slot1");
+        Assert.Equal(new[] { 15, 0 }, new[] { scar.clipAmmo, scar.ammo });
+        Assert.Equal(2, Me.GetComponent<Animator>().triggers.FindAll(t => t == "reload").Count);
+
+        Play q = Armed("Remington");
+        Weapon shotgun = Me.GetComponent<WeaponControl>().currentWeapon;
+        q.Do("press FireBtn", "release FireBtn", "wait 1", "press FireBtn", "release FireBtn", "wait 1", "tap Slot1");
+        Assert.Equal(new[] { 5, 23 }, new[] { shotgun.clipAmmo, shotgun.ammo });
+        q.Do("wait 2");
+        Assert.Equal(new[] { 6, 22 }, new[] { shotgun.clipAmmo, shotgun.ammo });
+    }
+
+    [Fact]
+    public void G5_SwitchingPutsTheOtherWeaponInHandAfterHalfASecond()
+    {
+        Play p = Match();
+        WeaponControl w = Me.GetComponent<WeaponControl>();
+        p.Do("tap Slot2", "wait 0.4");
+        Assert.False(w.currentWeapon.gameObject.activeSelf);
+        p.Do("wait 0.2");
+        Assert.True(w.currentWeapon is SemiAutomaticWeapon && w.currentWeapon.gameObject.activeSelf);
+        Assert.False(w.getWeapon("FNSCAR").gameObject.activeSelf);
+        Assert.Equal(new Color(1f, 0.92f, 0f, 0.4f), Find<Image>("Slot2").color);
+        Assert.Equal(new Color(0.8f, 0.8f, 0.8f, 0.4f), Find<Image>("Slot1").color);
+        Assert.Null(GameObject.Find("ScopeBtn"));
+    }
+
+    [Fact]
+    public void G6_ADroppedWeaponIsPickedUpWithItsAmmoAndTheOldOneLiesThere()
+    {
+        Play p = Match();
+        string screen = p.Do("join Bob 2 Barrett Glock", "drop Bob", "drag Joystick 100 0", "wait 0.8", "release Joystick", "wait 0.1", "screen");
+        Assert.Contains("Pickup: Pickup Barrett", screen);
+        DroppedGun drop = Find<DroppedGun>("Barrett_obj(Clone)");
+        drop.ammo = 7;
+        drop.clipAmmo = 3;
+        string sent = p.Do("tap Pickup", "wait 1", "screen");
+        Assert.Contains("Slot1Ammo: 3/7", sent);
+        Assert.Contains("Slot1Name: Barrett", sent);
+        Assert.Contains("RPC remove() -> Bob", sent);
+        Assert.False(drop.gameObject.activeSelf);
+        Assert.Equal(new[] { "Barrett", "Glock" }, Me.GetComponent<WeaponControl>().weapons);
+        DroppedGun old = Find<DroppedGun>("FNSCAR_obj(Clone)");
+        Assert.Equal(new object[] { 90, 30, "Stock" }, new object[] { old.ammo, old.clipAmmo, old.skin });
+        p.Do("wait 13.5");
+        Assert.True(old != null);
+        p.Do("wait 1");
+        Assert.True(old == null);
+    }
+
+    [Fact]
+    public void G7_TheSniperScopesAndReloadingOrSwitchingUnscopes()
+    {
+        Play p = Armed("Barrett");
+        WeaponControl w = Me.GetComponent<WeaponControl>();
+        TouchControl look = Me.GetComponent<TouchControl>();
+        Transform headCamera = look.head.Find("Camera");
+        Assert.Contains("panels: Scope", p.Do("tap ScopeBtn", "screen"));
+        Assert.Null(GameObject.Find("Crosshair"));
+        Assert.True(w.currentWeapon.transform.Find("Camera").gameObject.activeSelf && !headCamera.gameObject.activeSelf);
+        Assert.Equal(0.25f, look.sensitivity);
+        p.Do("tap ScopeBtn");
+        Assert.True(GameObject.Find("Crosshair") != null && headCamera.gameObject.activeSelf && !w.scoped);
+        Assert.Equal(1f, look.sensitivity);
+        p.Do("tap ScopeBtn", "press FireBtn", "release FireBtn", "wait 1.5", "tap Slot1");
+        Assert.False(w.scoped);
+        p.Do("wait 3", "tap ScopeBtn", "tap Slot2");
+        Assert.False(w.scoped);
+        Assert.Equal(1f, look.sensitivity);
+    }
+
+    [Fact]
+    public void G8_TheJoystickWalksTheAvatarAndTheRightHalfLooksAround()
+    {
+        Play p = Match();
+        AudioSource feet = Me.GetComponent<AudioSource>();
+        int steps = 0;
+        AudioClip last = null;
+        p.Do("drag Joystick 100 0");
+        for (int i = 0; i < 100; i++)
+        {
+            p.Do("wait 0.02");
+            steps += feet.lastPlayed != last ? 1 : 0;
+            last = feet.lastPlayed;
+        }
+        Assert.Equal(5, steps);
+        Assert.InRange(Me.position.z, 20, 21);
+        Assert.True(Me.GetComponent<Animator>().GetBool("walking"));
+        p.Do("release Joystick", "wait 0.1");
+        Assert.False(Me.GetComponent<Animator>().GetBool("walking"));
+
+        p.Do("touch 1000 300", "touch 1100 300");
+        Assert.True(Me.forward.x > 0);
+        Transform view = GameManager.gameShell.localCamera;
+        for (int i = 1; i < 1200; i++)
+        {
+            p.Do("touch 1100 " + (300 + 60 * i));
+        }
+        Assert.InRange(System.Math.Asin(view.forward.y) * 180 / System.Math.PI, 42.9, 43.05);
+        for (int i = 1; i < 2700; i++)
+        {
+            p.Do("touch 1100 " + (-60 * i));
+        }
+        Assert.InRange(System.Math.Asin(view.forward.y) * 180 / System.Math.PI, -60.05, -59.9);
+
+        p.Do("untouch");
+        Me.position = new Vector3(0, 5, 0);
+        p.Do("wait 0.1");
+        Assert.Equal(4.2f, Me.position.y, 2);
+        p.Do("wait 1");
+        Assert.Equal(0f, Me.position.y);
+    }
+
+    [Fact]
+    public void G9_DamageBleedsAndHealsAndAKillDropsTheGunAndShowsTheKiller()
+    {
+        Play p = Match();
+        p.Do("join Bob 2", "hit Bob 40");
+        Health health = Me.GetComponent<Health>();
+        Assert.Equal(60f, health.health);
+        Assert.Equal(0.4f, Find<Image>("Blood").color.a, 3);
+        p.Do("wait 4.9");
+        Assert.Equal(60f, health.health);
+        p.Do("wait 0.5");
+        Assert.True(health.health > 60);
+
+        string screen = p.Do("hit Bob 100", "screen");
+        Assert.Contains("RPC addXP(10) -> Bob", screen);
+        Assert.Contains("ChatLine0: Bob killed Alice", screen);
+        Assert.Contains("KilledBy: Killed by Bob", screen);
+        Assert.Contains("BluePoints: 1 Points", screen);
+        Assert.Equal(1, GameManager.getPhotonPlayerByName("Bob").customProperties["kills"]);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["deaths"]);
+        Assert.Equal(90, Find<DroppedGun>("FNSCAR_obj(Clone)").ammo);
+        Assert.True(GameObject.Find("PlayerRag(Clone)") != null);
+        Assert.True(GameManager.gameShell.localPlayer == null);
+        Assert.Equal(GameManager.getPlayerTransformByName("Bob"), GameManager.instance.deathCamera.GetComponent<DeathCamera>().target);
+        Assert.True(GameManager.instance.deathCamera.activeSelf);
+    }
+
+    [Fact]
+    public void G10_RespawnCountsDownAndTooLongDeadDisconnects()
+    {
+        Play p = Match();
+        Assert.Contains("RespawnTime: Respawn (4.9s)", p.Do("join Bob 2", "hit Bob 100", "screen"));
+        p.Do("wait 3", "tap RespawnBtn2");
+        Assert.True(GameManager.gameShell.dead);
+        p.Do("wait 1", "tap RespawnBtn2");
+        Assert.False(GameManager.gameShell.dead);
+        Assert.True(Me != null);
+
+        Assert.Contains("RespawnTime: Respawn\n", p.Do("hit Bob 100", "wait 5", "screen"));
+        Assert.Equal(new Color(35f / 255f, 124f / 255f, 15f / 255f), Find<Image>("RespawnBtn2").color);
+        string screen = p.Do("wait 120.5", "screen");
+        Assert.Contains("Message: Disconnected due to inactivity.", screen);
+        Assert.Contains("panels: Main, MessageBox", screen);
+        Assert.Null(PhotonNetwork.room);
+    }
+
+    [Fact]
+    public void G11_ChatShowsFourLinesNewestFirstCensoredForFiveSeconds()
+    {
+        Play p = Match();
+        string screen = p.Do("tap ChatBtn", "type ChatInput hello shit", "tap SendBtn", "screen");
+        Assert.Contains("ChatLine0: <Alice> hello ****", screen);
+        Assert.Contains("panels: \n", screen);
+        screen = p.Do("join Bob 2", "say Bob one", "say Bob two", "say Bob three", "screen");
+        Assert.Contains("ChatLine0: <Bob> three\nChatLine1: <Bob> two\nChatLine2: <Bob> one\nChatLine3: Bob connected.", screen);
+        Assert.Contains("ChatLine0: \nChatLine1: \n", p.Do("wait 5.2", "screen"));
+        Assert.Contains("ChatLine0: Bob disconnected.", p.Do("leave Bob", "screen"));
+    }
+
+    [Fact]
+    public void G12_TheScoreboardListsEachTeam()
+    {
+        Play p = Match();
+        p.Do("join Bob 2", "score Bob 2 1", "tap ScoreBtn");
+        Assert.Contains("panels: Scoreboard", p.Do("screen"));
+        Transform red = GameObject.Find("RedTeam").transform.Find("Slots/Content");
+        Transform blue = GameObject.Find("BlueTeam").transform.Find("Slots/Content");
+        Assert.Equal(new[] { "Alice", "0", "0" }, Slot(red));
+        Assert.Equal(new[] { "Bob", "2", "1" }, Slot(blue));
+        Assert.Equal("green-01", blue.GetChild(0).Find("Rank").GetComponent<Image>().sprite.name);
+        Assert.Contains("panels: \n", p.Do("tap ScoreBtn", "screen"));
+    }
+
+    static string[] Slot(Transform content)
+    {
+        Assert.Equal(1, content.childCount);
+        Transform slot = content.GetChild(0);
+        return new[] { slot.Find("Name").GetComponent<Text>().text, slot.Find("Kills").GetComponent<Text>().text, slot.Find("Deaths").GetComponent<Text>().text };
     }
 }

@@ -150,7 +150,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
 public static class PhotonNetwork
 {
     internal static bool connected;
-    internal static double start = 1000;
+    /// <summary>From 2048 on, the scripts' float sums of times and 300 s stay exact for whole seconds.</summary>
+    internal static double start = 2048;
 
     public static PhotonPlayer player = new PhotonPlayer(1, string.Empty);
     public static Room room;

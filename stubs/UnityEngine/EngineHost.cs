@@ -12,7 +12,9 @@ namespace UnityEngine
     /// </summary>
     public static class EngineHost
     {
-        internal const float step = 0.02f;
+        /// <summary>The frame time: 0.02 s, as the float just above 0.02f, since with 0.02f itself a 0.1 s
+        /// countdown in five steps lands exactly on 0, which a real frame time never does.</summary>
+        internal const float step = 0.020000001f;
         internal static int frame;
         internal static double time;
         internal static string dataPath = ".";
@@ -103,7 +105,7 @@ namespace UnityEngine
         public static void Step()
         {
             frame++;
-            time = frame * (double)step;
+            time = frame * 0.02;
             bool startedAny = true;
             while (startedAny)
             {
