@@ -92,6 +92,7 @@ static class Scenes
         });
 
         new GameObject("ChatManager").AddComponent<ChatManager>();
+        new GameObject("Ads").AddComponent<MyV4VC>();
         new GameObject("HUDFPS").AddComponent<HUDFPS>();
         new GameObject("Bullet").AddComponent<Bullet>();
         GameObject gun = new GameObject("Gun", typeof(Animator), typeof(AudioSource));

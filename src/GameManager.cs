@@ -297,6 +297,18 @@ public class GameManager : MonoBehaviour
         gameShell.gameOver.SetActive(false);
         gameShell.scoreboard.SetActive(false);
 
+        // The master writes a new start, as Start does, and each client takes it up through
+        // GameShell's clock, so the new round runs its full 300 seconds.
+        if (PhotonNetwork.isMasterClient)
+        {
+            Hashtable customProperties = PhotonNetwork.room.customProperties;
+            customProperties["start"] = PhotonNetwork.time;
+            PhotonNetwork.room.SetCustomProperties(customProperties);
+        }
+        gameShell.gameStart = 0;
+        gameShell.timeRemaining = 300;
+        gameShell.lastTimeRemaining = gameShell.timeRemaining - 1;
+
         gameShell.inProgress = true;
         deathCamera.SetActive(false);
         // The spawn runs after inProgress is set, so the new round is live when the player

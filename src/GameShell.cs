@@ -379,6 +379,13 @@ public abstract class GameShell : MonoBehaviour
         }
         else
         {
+            // After a match the next round is counted down on the NextRound label, then started.
+            newGameTimer -= Time.deltaTime;
+            nextRoundLabel.text = "Next round in " + Mathf.CeilToInt(newGameTimer) + "s";
+            if (newGameTimer <= 0)
+            {
+                GameManager.instance.loadGame();
+            }
         }
     }
 

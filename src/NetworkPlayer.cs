@@ -299,7 +299,7 @@ public class NetworkPlayer : Photon.MonoBehaviour {
 
         if (AdColony.IsV4VCAvailable(MyV4VC.instance.zoneId))
         {
-            GameManager.gameShell.gameOver.transform.GetChild(1).GetChild(2).GetChild(2).gameObject.SetActive(true);
+            GameManager.gameShell.gameOver.transform.GetChild(1).GetChild(2).GetChild(1).gameObject.SetActive(true);
         }
 
         GameManager.gameShell.refreshXP();

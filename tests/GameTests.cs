@@ -314,4 +314,217 @@ public class GameTests
         Transform slot = content.GetChild(0);
         return new[] { slot.Find("Name").GetComponent<Text>().text, slot.Find("Kills").GetComponent<Text>().text, slot.Find("Deaths").GetComponent<Text>().text };
     }
+
+    static string Saved(Play p) { return Saving.base64Decode(System.IO.File.ReadAllText(System.IO.Path.Combine(p.folder, "data.bin"))); }
+
+    [Fact]
+    public void G13_TwentyKillsAfterTwentySecondsEndTheMatchWithItsRewards()
+    {
+        Play p = Match();
+        string screen = p.Do("join Bob 2", "score Bob 19 0", "wait 20", "hit Bob 100", "screen");
+        foreach (string shown in new[] { "Winner: <color=#0DAEFFFF>Blue Team</color> wins!",
+            "Awards: Most Kills - <color=#0DAEFFFF>Bob</color>\nMost Deaths - <color=#FF1F1FFF>Alice</color>\nHighest KDR - <color=#0DAEFFFF>Bob</color>",
+            "GoldEarned: +4 Match Bonus\n\n", "TotalGold: 79", "RankEarned: +3 Match Bonus", "RankProgressText: 33xp", "Scoreboard, GameOver\n" })
+        {
+            Assert.Contains(shown, screen);
+        }
+        Assert.False(GameManager.gameShell.inProgress);
+        Assert.Contains("coins=79/", Saved(p));
+        Assert.Contains("xp=3/", Saved(p));
+    }
+
+    [Fact]
+    public void G14_XPPopsUpAndTheThresholdRanksUp()
+    {
+        Play p = Match();
+        PhotonView me = Me.GetComponent<PhotonView>();
+        PhotonServer.RPC(me, "addXP", 10);
+        string screen = p.Do("screen");
+        Assert.Contains("XPPopUp: +10", screen);
+        Assert.Contains("XP: 26xp", screen);
+        for (int i = 0; i < 3; i++)
+        {
+            PhotonServer.RPC(me, "addXP", 10);
+        }
+        screen = p.Do("screen");
+        Assert.Contains("XP: 43xp", screen);
+        Assert.Contains("Rank image: green-02", screen);
+        Assert.Contains("RankPopupIcon image: green-02", screen);
+        Assert.Contains("show", Find<Animator>("RankPopup").triggers);
+        Assert.Contains("level=2/xp=0/", Saved(p));
+    }
+
+    [Fact]
+    public void G15_TheNextRoundStartsFifteenSecondsAfterTheMatch()
+    {
+        Play p = Match();
+        Transform before = Me;
+        Assert.Contains("NextRound: Next round in 1s", p.Do("wait 300", "wait 14.98", "screen"));
+        string screen = p.Do("wait 1", "screen");
+        Assert.Contains("TimeLeft: 04:59", screen);
+        Assert.Contains("RedPoints: 0 Points", screen);
+        Assert.Contains("panels: \n", screen);
+        Assert.True(before == null && Me != null && GameManager.gameShell.inProgress);
+        Assert.Equal(0, PhotonNetwork.player.customProperties["kills"]);
+        Assert.Equal("82", Saving.getValue("coins"));
+    }
+
+    [Fact]
+    public void G16_LeavingSavesTheMatchAndReturnsToTheMenu()
+    {
+        Play p = Match();
+        PhotonServer.RPC(Me.GetComponent<PhotonView>(), "addXP", 10);
+        string screen = p.Do("join Bob 2", "hit Bob 100", "tap VideoAd", "tap MenuBtn", "tap Leave", "wait 0.1", "screen");
+        Assert.Contains("Balance: 77", screen);
+        Assert.Contains("panels: Main", screen);
+        Assert.Null(PhotonNetwork.room);
+        Assert.Contains("xp=10/", Saved(p));
+    }
+
+    [Fact]
+    public void G17_SettingsKeepTheSensitivity()
+    {
+        Play p = Match();
+        Assert.Contains("panels: SettingsMenu", p.Do("tap SettingsBtn", "screen"));
+        p.Do("slide Sensitivity 0.8", "tap SaveSettings");
+        Assert.Equal(0.8f, PlayerPrefs.GetFloat("sensitivity"));
+        Assert.Equal(1.6f, Me.GetComponent<TouchControl>().sensitivity);
+        Assert.Null(GameObject.Find("SettingsMenu"));
+        new Play(p.folder).Do("tap Play", "tap Office", "wait 0.06");
+        Assert.Equal(1.6f, Me.GetComponent<TouchControl>().sensitivity);
+    }
+
+    [Fact]
+    public void G18_RewardedVideosOnTheDeathScreenAndAtGameOver()
+    {
+        Play p = Match();
+        p.Do("join Bob 2", "hit Bob 100");
+        Assert.Contains("Video ad plays", p.Do("tap VideoAd"));
+        Assert.Null(GameObject.Find("VideoAd"));
+        Assert.Contains("coins=77/", Saved(p));
+        p.Do("wait 5", "tap RespawnBtn2", "score Bob 19 0", "wait 16", "hit Bob 100");
+        Assert.Equal("81", Saving.getValue("coins"));
+        p.Do("tap VideoAdGameOver");
+        Assert.Null(GameObject.Find("VideoAdGameOver"));
+        Assert.Contains("coins=83/", Saved(p));
+    }
+
+    [Fact]
+    public void G19_OtherPlayersAreShownMovedAndToldAboutMe()
+    {
+        Play p = Match();
+        string sent = p.Do("join Bob 2", "join Carl 1", "wait 1", "screen");
+        Assert.Contains("Nametag over Bob: \nNametag over Carl: Carl", sent);
+        foreach (string rpc in new[] { "RPC setNameTag(Alice) -> Bob", "RPC setWeapons([FNSCAR, Glock], [Stock, Stock], 0) -> Bob", "RPC setSkin(Private) -> Bob" })
+        {
+            Assert.Contains(rpc, sent);
+        }
+        Transform bob = GameManager.getPlayerTransformByName("Bob");
+        Assert.True(bob.GetComponent<WeaponControl>().getWeapon("FNSCAR").gameObject.activeSelf);
+        Assert.True(bob.Find("Body/Armature/hips/chest/Vests/Private").gameObject.activeSelf);
+        Assert.Equal(new Vector3(0, 0, 10), bob.position);
+        p.Do("move Bob 5 0 10 firing");
+        Assert.Equal(0.5f, bob.position.x, 3);
+        Assert.Equal("FNSCARShot", bob.Find("Body/Armature/hips/chest/head").GetComponent<AudioSource>().lastPlayed.name);
+        System.Collections.Generic.List<object> state = PhotonServer.LastSent(Me.GetComponent<PhotonView>());
+        Assert.Equal(Me.position, state[0]);
+        Assert.Equal(6, state.Count);
+
+        int blue = GameManager.gameShell.blueTeam;
+        Assert.Contains("ChatLine0: Bob disconnected.", p.Do("leave Bob", "screen"));
+        Assert.Equal(blue - 1, GameManager.gameShell.blueTeam);
+        Assert.True(bob == null);
+    }
+
+    [Fact]
+    public void G20_DevModeStartsTheGameSceneAloneOffline()
+    {
+        Play p = new Play(dev: true);
+        p.Do("wait 0.1");
+        Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.isMasterClient);
+        Assert.Equal(1, PhotonNetwork.player.customProperties["level"]);
+        Assert.True(Me.Find("Body/Armature/hips/chest/Hats/Anarchist").gameObject.activeSelf);
+        Assert.Equal(new[] { "FNSCAR", "Glock" }, Me.GetComponent<WeaponControl>().weapons);
+        p.Do("drag Joystick 100 0", "wait 0.5", "release Joystick", "press FireBtn", "wait 0.3", "release FireBtn");
+        Assert.True(Me.position.z > 4);
+        Assert.True(Me.GetComponent<WeaponControl>().currentWeapon.clipAmmo < 30);
+        p.Do("join Bob 2", "hit Bob 100");
+        Assert.True(GameManager.gameShell.dead);
+        p.Do("wait 5", "tap RespawnBtn2");
+        Assert.True(!GameManager.gameShell.dead && Me != null);
+    }
+
+    [Fact]
+    public void G21_TheHudAndSceneParts()
+    {
+        Play p = Match();
+        Assert.Contains("FPS: 50.00 FPS", p.Do("wait 0.5", "screen"));
+        Assert.Equal(Color.green, Find<Text>("FPS").color);
+        p.Do("press FireBtn", "wait 0.3", "release FireBtn");
+        Assert.True(GameManager.crosshair.factor > 0);
+        p.Do("wait 1");
+        Assert.True(GameManager.crosshair.factor <= 0);
+        Assert.Contains("panels: SendWindow", p.Do("tap ChatBtn", "screen"));
+        Assert.Contains("panels: \n", p.Do("tap ChatBtn", "screen"));
+
+        Bullet bullet = Find<Bullet>("Bullet");
+        Assert.True(bullet.ended);
+        Assert.Equal(-102f, bullet.transform.position.x);
+        MeshFilter desks = Find<MeshFilter>("Desks");
+        Assert.Equal(new[] { new Vector3(2, 0, 0), new Vector3(3, 0, 0), new Vector3(0, 1, 3) }, desks.mesh.vertices);
+        Assert.Null(GameObject.Find("Desk1"));
+
+        GameObject gun = GameObject.Find("Gun");
+        p.Do("key R");
+        Assert.Contains("reload", gun.GetComponent<Animator>().triggers);
+        Assert.Equal("GunReload", gun.GetComponent<AudioSource>().lastPlayed.name);
+        p.Do("key Space");
+        Assert.True(gun.GetComponent<Animator>().GetBool("shooting"));
+        p.Do("wait 0.02");
+        Assert.False(gun.GetComponent<Animator>().GetBool("shooting"));
+
+        p.Do("join Bob 2", "hit Bob 100", "wait 0.1");
+        Transform camera = GameManager.instance.deathCamera.transform;
+        Vector3 toBob = (GameManager.getPlayerTransformByName("Bob").position - camera.position).normalized;
+        Assert.Equal(1f, Vector3.Dot(toBob, camera.forward), 3);
+    }
+
+    [Fact]
+    public void G22_CallsForOtherScripts()
+    {
+        Play p = Match();
+        Assert.Equal(new[] { "green-07", "green-12" }, new[] { Ranking.getRankIcon(7).name, Ranking.getRankIcon("12").name });
+        Color32 c = Util.convertHex(0xFF4411);
+        Assert.Equal(new[] { 255, 68, 17, 255 }, new int[] { c.r, c.g, c.b, c.a });
+        Saving.appendValue("tags", "a");
+        Saving.appendValue("tags", "b");
+        Saving.incrementValue("kills", 2);
+        Saving.incrementValue("kills", 3);
+        Assert.Equal(new[] { "ab", "5" }, new[] { Saving.getValue("tags"), Saving.getValue("kills") });
+        Assert.True(Saving.hasValue("never set"));
+        Assert.InRange(GameManager.GetCurrentUnixTimestampSeconds() - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -1, 0);
+        Assert.InRange(GameManager.GetCurrentUnixTimestampMillis() / 1000 - GameManager.GetCurrentUnixTimestampSeconds(), -1, 0);
+        Assert.Equal("Little Town", GameManager.instance.getRandomMap());
+
+        p.Do("join Bob 2", "score Bob 0 3", "wait 10");
+        Assert.Equal(290, GameManager.gameShell.getTimeRemaining(), 1);
+        Assert.Equal("Bob", Scoreboard.getMostDeathsPlayer());
+        PhotonServer.Join("Dan", new Hashtable());
+        Assert.Equal(new[] { 1, 2, -1, 0 }, new[] { GameManager.getPlayerTeam("Alice"), GameManager.getPlayerTeam("Bob"), GameManager.getPlayerTeam("Dan"), GameManager.getPlayerTeam("Eve") });
+        Assert.Equal(new[] { 1, 1 }, new[] { GameManager.getTeamCount(1), GameManager.getTeamCount(2) });
+
+        GameObject terrain = new GameObject("Terrain", typeof(Terrain));
+        TerrainData data = new TerrainData { size = new Vector3(100, 0, 100) };
+        data.SetAlphamaps(0, 0, new float[,,] { { { 1, 0 }, { 1, 0 } }, { { 0.2f, 0.8f }, { 1, 0 } } });
+        terrain.GetComponent<Terrain>().terrainData = data;
+        Assert.Equal(new[] { 0, 1 }, new[] { Footsteps.GetMainTexture(new Vector3(10, 0, 10)), Footsteps.GetMainTexture(new Vector3(10, 0, 60)) });
+
+        Me.GetComponent<WeaponControl>().currentWeapon.shoot();
+        Assert.Contains("RPC takeDamage(25, Alice) -> Bob", p.All);
+        PhotonView me = Me.GetComponent<PhotonView>();
+        PhotonServer.RPC(me, "setMap", "Little Town", "Alice");
+        PhotonServer.RPC(me, "setRoomName", "Room 7");
+        Assert.True(GameManager.instance.currentMap.name == "Little Town" && GameManager.instance.currentMap.activeSelf && GameManager.readyToSpawn);
+        Assert.Equal("Room 7", GameManager.instance.roomName);
+    }
 }
