@@ -1,7 +1,6 @@
 // Stand-in for the Photon (PUN) network library's client: connection, rooms, players, views and RPCs.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -30,9 +29,9 @@ namespace Photon
 [AttributeUsage(AttributeTargets.Method)]
 public sealed class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
+public enum PhotonTargets { All, Others, AllBuffered }
 
-public enum DisconnectCause { ExceptionOnConnect, DisconnectByServer, MaxCcuReached }
+public enum DisconnectCause { ExceptionOnConnect, MaxCcuReached }
 
 public struct PhotonMessageInfo { }
 
@@ -66,7 +65,6 @@ public class PhotonPlayer
 
 public class Room
 {
-    public string name;
     public Hashtable customProperties = new Hashtable();
     public bool open = true;
     public int maxPlayers;
@@ -99,19 +97,12 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        List<string> others = new List<string>();
-        if (target != PhotonTargets.MasterClient && PhotonNetwork.room != null)
-        {
-            foreach (PhotonPlayer p in PhotonNetwork.otherPlayers)
-            {
-                others.Add(p.name);
-            }
-        }
-        if (others.Count > 0)
+        string[] others = Array.ConvertAll(PhotonNetwork.otherPlayers, p => p.name);
+        if (others.Length > 0)
         {
             PhotonServer.PrintSent(methodName, parameters, string.Join(", ", others));
         }
-        if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered || (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient))
+        if (target != PhotonTargets.Others)
         {
             Execute(methodName, parameters);
         }
@@ -192,7 +183,7 @@ public static class PhotonNetwork
     {
         if (offlineMode)
         {
-            Enter(new Room { name = "offline room" });
+            Enter(new Room());
             EngineHost.Broadcast("OnJoinedRoom");
             return;
         }
@@ -222,11 +213,10 @@ public static class PhotonNetwork
     /// <summary>The local player creates the room and becomes its master.</summary>
     public static void CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        Room r = new Room { name = roomName ?? Guid.NewGuid().ToString(), maxPlayers = roomOptions.maxPlayers };
+        Room r = new Room { maxPlayers = roomOptions.maxPlayers };
         Merge(r.customProperties, roomOptions.customRoomProperties);
         PhotonServer.rooms.Add(r);
         Enter(r);
-        PhotonServer.Later("OnCreatedRoom");
         PhotonServer.Later("OnJoinedRoom");
     }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         public bool isTrigger;
-        public bool enabled = true;
 
         internal Vector3 worldCenter { get { return transform.position + center; } }
     }

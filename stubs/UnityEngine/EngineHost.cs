@@ -63,14 +63,12 @@ namespace UnityEngine
         }
 
         /// <summary>Builds a prefab (an asset: no messages, not found in the scene) that Resources.Load gives.</summary>
-        public static GameObject RegisterPrefab(string path, Func<GameObject> build)
+        public static void RegisterPrefab(string path, Func<GameObject> build)
         {
             buildingAsset = true;
             try
             {
-                GameObject prefab = build();
-                Resources.assets[path] = prefab;
-                return prefab;
+                Resources.assets[path] = build();
             }
             finally
             {
@@ -199,7 +197,7 @@ namespace UnityEngine
             {
                 foreach (Collider trigger in colliders)
                 {
-                    if (mover is CharacterController && mover.enabled && trigger.isTrigger && trigger.enabled && mover.gameObject != trigger.gameObject
+                    if (mover is CharacterController && trigger.isTrigger && mover.gameObject != trigger.gameObject
                         && Vector3.Distance(mover.worldCenter, trigger.worldCenter) < mover.radius + trigger.radius)
                     {
                         now.Add(new KeyValuePair<Collider, Collider>(mover, trigger));

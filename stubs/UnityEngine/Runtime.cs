@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float deltaTime { get { return EngineHost.step; } }
         public static float smoothDeltaTime { get { return EngineHost.step; } }
         public static float timeScale = 1f;
-        public static float time { get { return (float)EngineHost.time; } }
     }
 
     public struct Touch
@@ -95,12 +94,6 @@ namespace UnityEngine
         }
 
         public static void SetString(string key, string value) { Set(key, value); }
-
-        public static string GetString(string key)
-        {
-            string v;
-            return values.TryGetValue(key, out v) ? v : string.Empty;
-        }
     }
 
     /// <summary>The host's prefabs and registered assets; other art is a blank placeholder named by its path.</summary>
@@ -119,10 +112,6 @@ namespace UnityEngine
             Object asset;
             if (!assets.TryGetValue(path, out asset))
             {
-                if (typeof(T) == typeof(GameObject))
-                {
-                    return null;
-                }
                 asset = new T { name = path };
                 assets[path] = asset;
             }
@@ -168,7 +157,7 @@ namespace UnityEngine
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
                 Vector3 toCenter = c.worldCenter - ray.origin;
-                if (!c.enabled || toCenter.magnitude <= c.radius)
+                if (toCenter.magnitude <= c.radius)
                 {
                     continue;
                 }
@@ -237,7 +226,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (engine ? f.IsDefined(typeof(NoCopyAttribute)) : !f.IsPublic || f.IsInitOnly || f.IsNotSerialized)
+                    if (engine ? f.IsDefined(typeof(NoCopyAttribute)) : !f.IsPublic || f.IsInitOnly)
                     {
                         continue;
                     }
