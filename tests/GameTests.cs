@@ -51,8 +51,6 @@ public class GameTests
         return p;
     }
 
-    static int Count(string text, string part) { return text.Split(part).Length - 1; }
-
     [Fact]
     public void G2_TheClockRunsFiveMinutesThenTheMatchEndsOnPoints()
     {
@@ -79,7 +77,7 @@ public class GameTests
         Assert.True(GameManager.crosshair.factor > 10);
         sent += p.Do("wait 0.5", "release FireBtn");
         Assert.Equal(19, Me.GetComponent<WeaponControl>().currentWeapon.clipAmmo);
-        Assert.Equal(2, Count(sent, ", Alice) -> Bob"));
+        Assert.Equal(2, Play.Count(sent, ", Alice) -> Bob"));
         Assert.Contains("RPC takeDamage(25, Alice) -> Bob", sent);
 
         string chat = p.Do("leave Bob", "join Carl 1", "wait 1", "press FireBtn", "wait 0.1", "release FireBtn", "screen");
@@ -315,8 +313,6 @@ public class GameTests
         return new[] { slot.Find("Name").GetComponent<Text>().text, slot.Find("Kills").GetComponent<Text>().text, slot.Find("Deaths").GetComponent<Text>().text };
     }
 
-    static string Saved(Play p) { return Saving.base64Decode(System.IO.File.ReadAllText(System.IO.Path.Combine(p.folder, "data.bin"))); }
-
     [Fact]
     public void G13_TwentyKillsAfterTwentySecondsEndTheMatchWithItsRewards()
     {
@@ -329,8 +325,8 @@ public class GameTests
             Assert.Contains(shown, screen);
         }
         Assert.False(GameManager.gameShell.inProgress);
-        Assert.Contains("coins=79/", Saved(p));
-        Assert.Contains("xp=3/", Saved(p));
+        Assert.Contains("coins=79/", p.Saved());
+        Assert.Contains("xp=3/", p.Saved());
     }
 
     [Fact]
@@ -351,7 +347,7 @@ public class GameTests
         Assert.Contains("Rank image: green-02", screen);
         Assert.Contains("RankPopupIcon image: green-02", screen);
         Assert.Contains("show", Find<Animator>("RankPopup").triggers);
-        Assert.Contains("level=2/xp=0/", Saved(p));
+        Assert.Contains("level=2/xp=0/", p.Saved());
     }
 
     [Fact]
@@ -378,7 +374,7 @@ public class GameTests
         Assert.Contains("Balance: 77", screen);
         Assert.Contains("panels: Main", screen);
         Assert.Null(PhotonNetwork.room);
-        Assert.Contains("xp=10/", Saved(p));
+        Assert.Contains("xp=10/", p.Saved());
     }
 
     [Fact]
@@ -401,12 +397,12 @@ public class GameTests
         p.Do("join Bob 2", "hit Bob 100");
         Assert.Contains("Video ad plays", p.Do("tap VideoAd"));
         Assert.Null(GameObject.Find("VideoAd"));
-        Assert.Contains("coins=77/", Saved(p));
+        Assert.Contains("coins=77/", p.Saved());
         p.Do("wait 5", "tap RespawnBtn2", "score Bob 19 0", "wait 16", "hit Bob 100");
         Assert.Equal("81", Saving.getValue("coins"));
         p.Do("tap VideoAdGameOver");
         Assert.Null(GameObject.Find("VideoAdGameOver"));
-        Assert.Contains("coins=83/", Saved(p));
+        Assert.Contains("coins=83/", p.Saved());
     }
 
     [Fact]

@@ -20,7 +20,7 @@ public class MenuTests
         {
             Assert.Contains(shown, screen);
         }
-        Assert.True(File.Exists(Path.Combine(p.folder, "data.bin")) && File.Exists(Path.Combine(p.folder, "load.bin")));
+        Assert.True(File.Exists(p.SavePath) && File.Exists(Path.Combine(p.folder, "load.bin")));
         Assert.True(Owned("FN SCAR") && Owned("FN SCAR", 0) && Owned("Glock") && Owned("Glock", 0));
         Assert.False(Owned("Barrett"));
         Assert.Equal(new[] { true, false }, System.Array.ConvertAll(GameObject.Find("Skins").GetComponents<StoreItem>(), s => s.owned));
@@ -29,15 +29,14 @@ public class MenuTests
     [Fact]
     public void M2_ReturningPlayerGetsTheMainMenuButAChangedSaveFailsItsChecksum()
     {
-        string folder = Play.Profile().folder;
-        string screen = new Play(folder).Do("screen");
+        Play first = Play.Profile();
+        string screen = new Play(first.folder).Do("screen");
         Assert.Contains("PlayerName: Alice", screen);
         Assert.Contains("Balance: 75", screen);
         Assert.Contains("panels: Main", screen);
 
-        string save = Path.Combine(folder, "data.bin");
-        File.WriteAllText(save, Saving.base64Encode(Saving.base64Decode(File.ReadAllText(save)).Replace("coins=75", "coins=9999")));
-        Play again = new Play(folder);
+        File.WriteAllText(first.SavePath, Saving.base64Encode(first.Saved().Replace("coins=75", "coins=9999")));
+        Play again = new Play(first.folder);
         Assert.Contains("HACKER!!", again.All);
         Assert.Contains("panels: NewPlayer", again.Do("screen"));
     }
@@ -89,9 +88,7 @@ public class MenuTests
         Assert.Single(Object.FindObjectsOfType<StoreManager>());
         Assert.Equal(5, StoreManager.storeItems.FindAll(i => i is StoreWeapon && i).Count);
         Assert.StartsWith("FN SCAR:Stock;Stock;,Glock:Stock;Stock;,", Saving.getValue("weapons"));
-        Assert.Equal(1, Count(p.All, "Banner YOUR_AD_UNIT_ID loads"));
-        Assert.Equal(2, Count(p.All, "Banner YOUR_AD_UNIT_ID shows at the Bottom"));
+        Assert.Equal(1, Play.Count(p.All, "Banner YOUR_AD_UNIT_ID loads"));
+        Assert.Equal(2, Play.Count(p.All, "Banner YOUR_AD_UNIT_ID shows at the Bottom"));
     }
-
-    static int Count(string text, string part) { return text.Split(part).Length - 1; }
 }

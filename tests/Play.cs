@@ -46,6 +46,13 @@ public class Play
 
     public string All { get { return output.ToString(); } }
 
+    public string SavePath { get { return Path.Combine(folder, "data.bin"); } }
+
+    /// <summary>The save file's text, decoded.</summary>
+    public string Saved() { return Saving.base64Decode(File.ReadAllText(SavePath)); }
+
+    public static int Count(string text, string part) { return text.Split(part).Length - 1; }
+
     /// <summary>A new player named Alice, on the Main menu.</summary>
     public static Play Profile(string folder = null)
     {

@@ -214,18 +214,10 @@ public static class PhotonNetwork
     public static void CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         Room r = new Room { maxPlayers = roomOptions.maxPlayers };
-        Merge(r.customProperties, roomOptions.customRoomProperties);
+        PhotonServer.Merge(r.customProperties, roomOptions.customRoomProperties);
         PhotonServer.rooms.Add(r);
         Enter(r);
         PhotonServer.Later("OnJoinedRoom");
-    }
-
-    static void Merge(Hashtable target, Hashtable changes)
-    {
-        if (changes != null)
-        {
-            PhotonServer.Merge(target, changes);
-        }
     }
 
     static void Enter(Room r)

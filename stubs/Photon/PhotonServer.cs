@@ -87,9 +87,10 @@ public static class PhotonServer
         return sent.TryGetValue(view.viewID, out values) ? values : null;
     }
 
+    /// <summary>Sets each changed property; no changes (null) leaves them.</summary>
     internal static void Merge(Hashtable target, Hashtable changes)
     {
-        foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(changes))
+        foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(changes ?? new Hashtable()))
         {
             target[pair.Key] = pair.Value;
         }

@@ -21,31 +21,19 @@ public static class AdColony
 
     public static bool IsV4VCAvailable(string zoneId) { return zones.Contains(zoneId); }
 
+    /// <summary>The SDK calls back as a message of its own, so a script's exception is printed and stays there.</summary>
     public static void ShowVideoAd(string zoneId)
     {
         Debug.Log("Video ad plays in zone " + zoneId);
-        Report(() => OnVideoFinished(true));
+        EngineHost.Guard(() => OnVideoFinished(true));
     }
 
     /// <summary>A rewarded view: the video, then its result.</summary>
     public static void ShowV4VC(bool popupResult, string zoneId)
     {
         ShowVideoAd(zoneId);
-        Report(() => OnV4VCResult(true, "coins", 2));
+        EngineHost.Guard(() => OnV4VCResult(true, "coins", 2));
     }
 
     public static void OfferV4VC(bool popupResult, string zoneId) { ShowV4VC(popupResult, zoneId); }
-
-    /// <summary>The SDK calls back as a message of its own: a script's exception is printed and stays there.</summary>
-    static void Report(Action callback)
-    {
-        try
-        {
-            callback();
-        }
-        catch (Exception e)
-        {
-            EngineHost.Report(e);
-        }
-    }
 }

@@ -271,15 +271,18 @@ namespace UnityEngine
         }
 
         /// <summary>Runs script code; an exception is printed with its stack, as Unity's console does, and the frame goes on.</summary>
-        internal static void Invoke(MethodInfo method, object target, object[] args)
+        internal static void Invoke(MethodInfo method, object target, object[] args) { Guard(() => method.Invoke(target, args)); }
+
+        /// <summary>Runs a call of script code (a listener, a callback), printing what it throws.</summary>
+        internal static void Guard(Action call)
         {
             try
             {
-                method.Invoke(target, args);
+                call();
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                Report(e.InnerException);
+                Report(e is TargetInvocationException ? e.InnerException : e);
             }
         }
 

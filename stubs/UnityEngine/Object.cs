@@ -83,14 +83,8 @@ namespace UnityEngine
             GameObject go = this as GameObject;
             if (go == null)
             {
-                Component c = (Component)this;
-                if (c is MonoBehaviour b)
-                {
-                    b.Deactivate();
-                    EngineHost.behaviours.Remove(b);
-                }
-                destroyed = true;
-                c.gameObject.components.Remove(c);
+                ((Component)this).Release();
+                ((Component)this).gameObject.components.Remove((Component)this);
                 return;
             }
             go.transform.SetParentInternal(null);
@@ -272,12 +266,7 @@ namespace UnityEngine
             }
             foreach (Component c in components)
             {
-                if (c is MonoBehaviour b)
-                {
-                    b.Deactivate();
-                    EngineHost.behaviours.Remove(b);
-                }
-                c.destroyed = true;
+                c.Release();
             }
             destroyed = true;
             EngineHost.objects.Remove(this);
@@ -296,6 +285,17 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
         public bool CompareTag(string t) { return go.tag == t; }
+
+        /// <summary>Marks it destroyed; a script gets OnDisable and leaves the frame loop.</summary>
+        internal void Release()
+        {
+            if (this is MonoBehaviour b)
+            {
+                b.Deactivate();
+                EngineHost.behaviours.Remove(b);
+            }
+            destroyed = true;
+        }
     }
 
     public class Behaviour : Component

@@ -47,14 +47,7 @@ namespace UnityEngine.UI
                 calls.AddRange(added);
                 foreach (Action call in calls)
                 {
-                    try
-                    {
-                        call();
-                    }
-                    catch (Exception e)
-                    {
-                        EngineHost.Report(e);
-                    }
+                    EngineHost.Guard(call);
                 }
             }
         }
