@@ -63,10 +63,12 @@ public class Host
     {
         string[] a = line.Trim().Split(' ');
         string rest = a.Length > 2 ? string.Join(" ", a, 2, a.Length - 2) : string.Empty;
-        GameObject target = a.Length > 1 ? GameObject.Find(a[1]) : null;
+        // tap takes the rest of the line as the name, so names with spaces (Little Town) are found.
+        string name = a[0] == "tap" ? string.Join(" ", a, 1, a.Length - 1) : a.Length > 1 ? a[1] : null;
+        GameObject target = name != null ? GameObject.Find(name) : null;
         try
         {
-            Command(a, rest, target);
+            Command(a, rest, name, target);
         }
         catch (Exception e)
         {
@@ -80,7 +82,7 @@ public class Host
         return true;
     }
 
-    void Command(string[] a, string rest, GameObject target)
+    void Command(string[] a, string rest, string name, GameObject target)
     {
         switch (a[0])
         {
@@ -100,7 +102,7 @@ public class Host
                 Button button = target == null ? null : target.GetComponent<Button>();
                 if (button == null)
                 {
-                    Console.WriteLine("No active button " + a[1]);
+                    Console.WriteLine("No active button " + name);
                 }
                 else
                 {
@@ -179,13 +181,14 @@ public class Host
             case "join":
                 player = PhotonServer.Join(a[1], new Hashtable { { "team", int.Parse(a[2]) }, { "kills", 0 }, { "deaths", 0 }, { "level", 1 } });
                 Transform spawn = GameManager.instance.currentMap.transform.Find("Spawn");
+                // Ahead of the local player, who spawns facing the world's -x, and facing it.
                 Quaternion facing = Quaternion.Euler(0, 180, 0);
-                Vector3 at = spawn.position + spawn.forward * 10;
+                Vector3 at = spawn.position - Vector3.right * 10;
                 view = PhotonServer.Spawn(player, "Player v2", at, facing).GetComponent<PhotonView>();
                 PhotonServer.RPC(view, "setNameTag", a[1]);
                 PhotonServer.RPC(view, "setSkin", Prefabs.Skins[0]);
                 PhotonServer.RPC(view, "setWeapons", a.Length > 4 ? new[] { a[3], a[4] } : new[] { "FNSCAR", "Glock" }, new[] { "Stock", "Stock" }, 0);
-                PhotonServer.Serialize(view, at, facing, facing * Prefabs.ChestTurn, 0f, false, false);
+                PhotonServer.Serialize(view, at, facing, facing, 0f, false, false);
                 break;
             case "leave":
                 PhotonServer.Leave(player);
@@ -204,7 +207,7 @@ public class Host
                 break;
             case "move":
                 Vector3 to = new Vector3(Number(a[2]), Number(a[3]), Number(a[4]));
-                PhotonServer.Serialize(view, to, avatar.rotation, avatar.rotation * Prefabs.ChestTurn, 0.2f, true, a.Length > 5 && a[5] == "firing");
+                PhotonServer.Serialize(view, to, avatar.rotation, avatar.rotation, 0.2f, true, a.Length > 5 && a[5] == "firing");
                 break;
             case "drop":
                 WeaponControl weapons = avatar.GetComponent<WeaponControl>();

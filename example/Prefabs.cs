@@ -6,8 +6,9 @@ using static Build;
 
 static class Prefabs
 {
-    /// <summary>The chest is turned a quarter about y, so that tilting it about its z axis pitches the head.</summary>
-    public static readonly Quaternion ChestTurn = Quaternion.Euler(0, 90, 0);
+    /// <summary>Turns a camera's forward (+z) to the avatar's front, its local -x, as the scripts take it, so
+    /// that tilting the chest about its z axis pitches the view.</summary>
+    static readonly Quaternion Front = Quaternion.Euler(0, -90, 0);
     public static readonly string[] Skins = { "Private", "Anarchist" };
 
     /// <summary>Name, weapon class, damage, cooldown, clip size, reserve, accuracy, range, reload length, recoil.</summary>
@@ -54,12 +55,10 @@ static class Prefabs
         Transform body = Obj("Body", root.transform).transform;
         Transform hips = At(Obj("hips", Obj("Armature", body).transform), 0, 1, 0).transform;
         Transform chest = At(Obj("chest", hips), 0, 0.3f, 0).transform;
-        chest.localRotation = ChestTurn;
         Obj("Mesh", body, typeof(SkinnedMeshRenderer));
         Transform hats = Obj("Hats", chest).transform;
         Transform vests = Obj("Vests", chest).transform;
         GameObject head = At(Obj("head", chest), 0, 0.4f, 0);
-        head.transform.localRotation = Quaternion.Inverse(ChestTurn);
         Obj("armUpper_L", chest);
         Transform armRight = Obj("armUpper_R", chest).transform;
         Transform gloves;
@@ -71,7 +70,7 @@ static class Prefabs
         else
         {
             head.AddComponent<AudioSource>();
-            Inactive(Obj("Camera", head.transform, typeof(Animator)));
+            Inactive(Obj("Camera", head.transform, typeof(Animator))).transform.localRotation = Front;
             Transform hand = Obj("hand_R", Obj("armLower_R", armRight).transform).transform;
             gloves = Obj("Gloves", armRight).transform;
             foreach (object[] w in Weapons)
@@ -115,7 +114,7 @@ static class Prefabs
         Weapon weapon = (Weapon)gun.AddComponent((Type)w[1]);
         if (weapon is SemiAutomaticSniper)
         {
-            Inactive(Obj("Camera", gun.transform, typeof(Animator)));
+            Inactive(Obj("Camera", gun.transform, typeof(Animator))).transform.localRotation = Front;
         }
         weapon.damage = (float)w[2];
         weapon.cooldown = (float)w[3];

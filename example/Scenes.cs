@@ -49,7 +49,7 @@ static class Scenes
         Saving saving = game.AddComponent<Saving>();
         InputField nameField = Obj("NameInput", newPlayer, typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
         Btn("OK", newPlayer, () => saving.newGame(nameField));
-        With<MainMenu>(game, m => { m.freeCoins = freeCoins; m.timeAddress = "http://127.0.0.1:" + Host.timePort + TimeServer.Path; });
+        With<MainMenu>(game, m => { m.freeCoins = freeCoins; m.timeAddress = "http://127.0.0.1:" + Host.timePort + new System.Uri(m.timeAddress).AbsolutePath; });
         game.AddComponent<MyV4VC>();
         With<Util>(game, u => u.messageBox = messageBox);
         game.AddComponent<Global>();

@@ -19,13 +19,13 @@ public class GameTests
     public void M5_G1_FindingAGameStartsTheMatchOnThatMap()
     {
         Play p = Play.Profile();
-        Assert.Contains("panels: FindGame", p.Do("tap Play", "tap Office", "screen"));
+        Assert.Contains("panels: FindGame", p.Do("tap Play", "tap Little Town", "screen"));
         string screen = p.Do("wait 0.2", "screen");
-        Assert.Equal("Office", GameManager.instance.currentMap.name);
+        Assert.Equal("Little Town", GameManager.instance.currentMap.name);
         Assert.True(GameManager.instance.currentMap.activeSelf);
         Hashtable me = PhotonNetwork.player.customProperties;
         Assert.Equal(new object[] { 1, 0, 0, 1 }, new[] { me["team"], me["kills"], me["deaths"], me["level"] });
-        Assert.Equal("Office", PhotonNetwork.room.customProperties["map"]);
+        Assert.Equal("Little Town", PhotonNetwork.room.customProperties["map"]);
         Assert.IsType<double>(PhotonNetwork.room.customProperties["start"]);
         Assert.Equal(Color.yellow, GameObject.Find("RedPoints").GetComponent<Text>().color);
         foreach (string shown in new[] { "RedPoints: 0 Points", "BluePoints: 0 Points", "XP: 36xp", "Rank image: green-01", "Nametag over Alice: Alice",
@@ -47,7 +47,7 @@ public class GameTests
     static Play Armed(string weapon)
     {
         Play p = Match();
-        p.Do("join Bob 2 " + weapon + " Glock", "drop Bob", "drag Joystick 100 0", "wait 0.8", "release Joystick", "wait 0.1", "tap Pickup", "wait 1");
+        p.Do("join Bob 2 " + weapon + " Glock", "drop Bob", "drag Joystick 0 100", "wait 0.8", "release Joystick", "wait 0.1", "tap Pickup", "wait 1");
         return p;
     }
 
@@ -75,9 +75,9 @@ public class GameTests
         Play p = Match();
         string sent = p.Do("join Bob 2", "press FireBtn", "wait 0.5");
         Assert.True(GameManager.crosshair.factor > 10);
-        sent += p.Do("wait 0.5", "release FireBtn");
+        sent += p.Do("wait 0.5", "release FireBtn", "wait 0.5");
         Assert.Equal(19, Me.GetComponent<WeaponControl>().currentWeapon.clipAmmo);
-        Assert.Equal(2, Play.Count(sent, ", Alice) -> Bob"));
+        Assert.Equal(3, Play.Count(sent, ", Alice) -> Bob"));
         Assert.Contains("RPC takeDamage(25, Alice) -> Bob", sent);
 
         string chat = p.Do("leave Bob", "join Carl 1", "wait 1", "press FireBtn", "wait 0.1", "release FireBtn", "screen");
@@ -151,7 +151,7 @@ public class GameTests
     public void G6_ADroppedWeaponIsPickedUpWithItsAmmoAndTheOldOneLiesThere()
     {
         Play p = Match();
-        string screen = p.Do("join Bob 2 Barrett Glock", "drop Bob", "drag Joystick 100 0", "wait 0.8", "release Joystick", "wait 0.1", "screen");
+        string screen = p.Do("join Bob 2 Barrett Glock", "drop Bob", "drag Joystick 0 100", "wait 0.8", "release Joystick", "wait 0.1", "screen");
         Assert.Contains("Pickup: Pickup Barrett", screen);
         DroppedGun drop = Find<DroppedGun>("Barrett_obj(Clone)");
         drop.ammo = 7;
@@ -196,9 +196,11 @@ public class GameTests
     {
         Play p = Match();
         AudioSource feet = Me.GetComponent<AudioSource>();
+        Transform view = GameManager.gameShell.localCamera;
+        Vector3 from = Me.position;
         int steps = 0;
         AudioClip last = null;
-        p.Do("drag Joystick 100 0");
+        p.Do("drag Joystick 0 100");
         for (int i = 0; i < 100; i++)
         {
             p.Do("wait 0.02");
@@ -206,14 +208,14 @@ public class GameTests
             last = feet.lastPlayed;
         }
         Assert.Equal(5, steps);
-        Assert.InRange(Me.position.z, 20, 21);
+        Assert.InRange((Me.position - from).magnitude, 20, 21);
+        Assert.Equal(1f, Vector3.Dot((Me.position - from).normalized, view.forward), 3);
         Assert.True(Me.GetComponent<Animator>().GetBool("walking"));
         p.Do("release Joystick", "wait 0.1");
         Assert.False(Me.GetComponent<Animator>().GetBool("walking"));
 
         p.Do("touch 1000 300", "touch 1100 300");
-        Assert.True(Me.forward.x > 0);
-        Transform view = GameManager.gameShell.localCamera;
+        Assert.True(view.forward.z > 0);
         for (int i = 1; i < 1200; i++)
         {
             p.Do("touch 1100 " + (300 + 60 * i));
@@ -418,9 +420,9 @@ public class GameTests
         Transform bob = GameManager.getPlayerTransformByName("Bob");
         Assert.True(bob.GetComponent<WeaponControl>().getWeapon("FNSCAR").gameObject.activeSelf);
         Assert.True(bob.Find("Body/Armature/hips/chest/Vests/Private").gameObject.activeSelf);
-        Assert.Equal(new Vector3(0, 0, 10), bob.position);
-        p.Do("move Bob 5 0 10 firing");
-        Assert.Equal(0.5f, bob.position.x, 3);
+        Assert.Equal(new Vector3(-10, 0, 0), bob.position);
+        p.Do("move Bob -10 0 5 firing");
+        Assert.Equal(0.5f, bob.position.z, 3);
         Assert.Equal("FNSCARShot", bob.Find("Body/Armature/hips/chest/head").GetComponent<AudioSource>().lastPlayed.name);
         System.Collections.Generic.List<object> state = PhotonServer.LastSent(Me.GetComponent<PhotonView>());
         Assert.Equal(Me.position, state[0]);
@@ -441,8 +443,8 @@ public class GameTests
         Assert.Equal(1, PhotonNetwork.player.customProperties["level"]);
         Assert.True(Me.Find("Body/Armature/hips/chest/Hats/Anarchist").gameObject.activeSelf);
         Assert.Equal(new[] { "FNSCAR", "Glock" }, Me.GetComponent<WeaponControl>().weapons);
-        p.Do("drag Joystick 100 0", "wait 0.5", "release Joystick", "press FireBtn", "wait 0.3", "release FireBtn");
-        Assert.True(Me.position.z > 4);
+        p.Do("drag Joystick 0 100", "wait 0.5", "release Joystick", "press FireBtn", "wait 0.3", "release FireBtn");
+        Assert.True(Me.position.x < -4);
         Assert.True(Me.GetComponent<WeaponControl>().currentWeapon.clipAmmo < 30);
         p.Do("join Bob 2", "hit Bob 100");
         Assert.True(GameManager.gameShell.dead);

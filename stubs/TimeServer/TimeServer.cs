@@ -1,4 +1,4 @@
-// Stand-in for the game's time service: answers the time path with the current Unix time in seconds.
+// Stand-in for the game's time service: answers a GET on any path with the current Unix time in seconds.
 using System;
 using System.Net;
 using System.Text;
@@ -6,13 +6,11 @@ using System.Threading;
 
 public static class TimeServer
 {
-    public const string Path = "/pixel_warfare/time.php";
-
     static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
         Start(port);
-        Console.WriteLine("Time server on http://127.0.0.1:" + port + Path);
+        Console.WriteLine("Time server on http://127.0.0.1:" + port + "/");
         Thread.Sleep(Timeout.Infinite);
     }
 
@@ -39,9 +37,7 @@ public static class TimeServer
             {
                 return;
             }
-            bool known = context.Request.Url.AbsolutePath == Path;
-            byte[] body = Encoding.ASCII.GetBytes(known ? DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString() : "not found");
-            context.Response.StatusCode = known ? 200 : 404;
+            byte[] body = Encoding.ASCII.GetBytes(DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString());
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
