@@ -311,6 +311,8 @@ public class GameManager : MonoBehaviour
 
         gameShell.inProgress = true;
         deathCamera.SetActive(false);
+        gameShell.deathScreen.SetActive(false);
+        gameShell.dead = false;
         // The spawn runs after inProgress is set, so the new round is live when the player
         // appears.
         gameShell.spawnPlayer();

@@ -365,18 +365,42 @@ public class GameTests
         Assert.True(before == null && Me != null && GameManager.gameShell.inProgress);
         Assert.Equal(0, PhotonNetwork.player.customProperties["kills"]);
         Assert.Equal("82", Saving.getValue("coins"));
+
+        // The master killed by the deciding kill; the new avatar is made on a network tick frame.
+        p = Match();
+        p.Do("join Bob 2", "wait 20", "score Alice 20 0", "hit Bob 100", "wait 14.9");
+        Assert.True(GameManager.gameShell.dead && GameManager.gameShell.deathScreen.activeSelf);
+        string start = "";
+        while (Me == null)
+        {
+            start += p.Do("wait 0.02");
+        }
+        Assert.NotNull(PhotonServer.LastSent(Me.GetComponent<PhotonView>()));
+        Assert.DoesNotContain("Exception", start);
+        screen = p.Do("screen");
+        Assert.Contains("panels: \n", screen);
+        Assert.Equal(1, Play.Count(screen, "Nametag over Alice"));
+        Assert.False(GameManager.gameShell.dead || GameManager.instance.deathCamera.activeSelf);
     }
 
     [Fact]
-    public void G16_LeavingSavesTheMatchAndReturnsToTheMenu()
+    public void G16_LeavingSavesTheMatchAndReturnsToTheMenuAndTheRoomKeepsGoing()
     {
         Play p = Match();
         PhotonServer.RPC(Me.GetComponent<PhotonView>(), "addXP", 10);
+        object start = PhotonNetwork.room.customProperties["start"];
         string screen = p.Do("join Bob 2", "hit Bob 100", "tap VideoAd", "tap MenuBtn", "tap Leave", "wait 0.1", "screen");
         Assert.Contains("Balance: 77", screen);
         Assert.Contains("panels: Main", screen);
         Assert.Null(PhotonNetwork.room);
         Assert.Contains("xp=10/", p.Saved());
+
+        string again = p.Do("tap Play", "tap Office", "wait 0.3", "join Carl 1", "screen");
+        Assert.False(PhotonNetwork.isMasterClient);
+        Assert.True(GameManager.instance.currentMap.activeSelf && Me != null);
+        Assert.Contains("Nametag over Carl: Carl", again);
+        Assert.DoesNotContain("Exception", again);
+        Assert.Equal((double)start, GameManager.gameShell.gameStart);
     }
 
     [Fact]

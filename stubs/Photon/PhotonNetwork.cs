@@ -265,11 +265,7 @@ public static class PhotonNetwork
         }
         if (room != null)
         {
-            room.players.Remove(player);
-            if (room.playerCount == 0)
-            {
-                PhotonServer.rooms.Remove(room);
-            }
+            PhotonServer.Remove(room, player);
             room = null;
         }
         connected = false;

@@ -48,9 +48,23 @@ public static class PhotonServer
 
     public static void Leave(PhotonPlayer p)
     {
-        PhotonNetwork.room.players.Remove(p);
+        Remove(PhotonNetwork.room, p);
         EngineHost.Broadcast("OnPhotonPlayerDisconnected", p);
         PhotonNetwork.DestroyPlayerObjects(p);
+    }
+
+    /// <summary>A player leaves a room: the master role passes to the player longest in it, and a room with nobody left is gone.</summary>
+    internal static void Remove(Room r, PhotonPlayer p)
+    {
+        r.players.Remove(p);
+        if (r.master == p)
+        {
+            r.master = r.playerCount > 0 ? r.players[0] : null;
+        }
+        if (r.playerCount == 0)
+        {
+            rooms.Remove(r);
+        }
     }
 
     /// <summary>A player's client instantiates a networked prefab; its view is owned by that player.</summary>

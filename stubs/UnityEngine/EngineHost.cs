@@ -99,25 +99,12 @@ namespace UnityEngine
             LoadPending();
         }
 
-        /// <summary>One frame: Starts, FixedUpdate, Update, coroutines, network, triggers, destroys, scene load.</summary>
+        /// <summary>One frame: Starts, FixedUpdate, Update, coroutines, Starts of what they made, network, triggers, destroys, scene load.</summary>
         public static void Step()
         {
             frame++;
             time = frame * 0.02;
-            bool startedAny = true;
-            while (startedAny)
-            {
-                startedAny = false;
-                foreach (MonoBehaviour b in behaviours.ToArray())
-                {
-                    if (!b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy)
-                    {
-                        b.started = true;
-                        startedAny = true;
-                        Send(b, "Start");
-                    }
-                }
-            }
+            StartPending();
             foreach (string message in new[] { "FixedUpdate", "Update" })
             {
                 foreach (MonoBehaviour b in behaviours.ToArray())
@@ -138,6 +125,7 @@ namespace UnityEngine
                     }
                 }
             }
+            StartPending();
             if (frameHook != null)
             {
                 frameHook();
@@ -153,6 +141,25 @@ namespace UnityEngine
             }
             keys.Clear();
             LoadPending();
+        }
+
+        /// <summary>Start for each ready behaviour not started yet, and for what those Starts make.</summary>
+        static void StartPending()
+        {
+            bool startedAny = true;
+            while (startedAny)
+            {
+                startedAny = false;
+                foreach (MonoBehaviour b in behaviours.ToArray())
+                {
+                    if (!b.started && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy)
+                    {
+                        b.started = true;
+                        startedAny = true;
+                        Send(b, "Start");
+                    }
+                }
+            }
         }
 
         static void LoadPending()
