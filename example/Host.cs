@@ -185,9 +185,10 @@ public class Host
                 Quaternion facing = Quaternion.Euler(0, 180, 0);
                 Vector3 at = spawn.position - Vector3.right * 10;
                 view = PhotonServer.Spawn(player, "Player v2", at, facing).GetComponent<PhotonView>();
-                PhotonServer.RPC(view, "setNameTag", a[1]);
-                PhotonServer.RPC(view, "setSkin", Prefabs.Skins[0]);
-                PhotonServer.RPC(view, "setWeapons", a.Length > 4 ? new[] { a[3], a[4] } : new[] { "FNSCAR", "Glock" }, new[] { "Stock", "Stock" }, 0);
+                // What the player's client also tells each newcomer, as GameManager.OnPhotonPlayerConnected does.
+                PhotonServer.BufferedRPC(view, "setNameTag", a[1]);
+                PhotonServer.BufferedRPC(view, "setSkin", Prefabs.Skins[0]);
+                PhotonServer.BufferedRPC(view, "setWeapons", a.Length > 4 ? new[] { a[3], a[4] } : new[] { "FNSCAR", "Glock" }, new[] { "Stock", "Stock" }, 0);
                 PhotonServer.Serialize(view, at, facing, facing, 0f, false, false);
                 break;
             case "leave":
@@ -213,7 +214,7 @@ public class Host
                 WeaponControl weapons = avatar.GetComponent<WeaponControl>();
                 Transform gun = weapons.currentWeapon.transform;
                 GameObject dropped = PhotonServer.Spawn(player, weapons.currentWeaponName + "_obj", gun.position, gun.rotation);
-                PhotonServer.RPC(dropped.GetComponent<PhotonView>(), "drop", weapons.currentWeapon.ammo, weapons.currentWeapon.clipAmmo, weapons.skins[weapons.weaponIndex]);
+                PhotonServer.BufferedRPC(dropped.GetComponent<PhotonView>(), "drop", weapons.currentWeapon.ammo, weapons.currentWeapon.clipAmmo, weapons.skins[weapons.weaponIndex]);
                 break;
             case "say":
                 PhotonServer.RPC(view, "sendMessage", "<" + a[1] + "> " + rest);

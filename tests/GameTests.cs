@@ -395,11 +395,15 @@ public class GameTests
         Assert.Null(PhotonNetwork.room);
         Assert.Contains("xp=10/", p.Saved());
 
-        string again = p.Do("tap Play", "tap Office", "wait 0.3", "join Carl 1", "screen");
+        string again = p.Do("tap Play", "tap Office", "wait 0.3", "join Carl 1", "move Bob -5 0 0", "wait 2", "screen");
         Assert.False(PhotonNetwork.isMasterClient);
         Assert.True(GameManager.instance.currentMap.activeSelf && Me != null);
         Assert.Contains("Nametag over Carl: Carl", again);
+        Assert.Equal(1, Play.Count(again, "Nametag over Bob"));
+        Assert.Equal(1, Play.Count(again, "Nametag over Alice"));
+        Assert.True(Vector3.Distance(new Vector3(-5, 0, 0), GameManager.getPlayerTransformByName("Bob").position) < 0.01f);
         Assert.DoesNotContain("Exception", again);
+        Assert.DoesNotContain("failed", again);
         Assert.Equal((double)start, GameManager.gameShell.gameStart);
     }
 

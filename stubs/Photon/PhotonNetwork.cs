@@ -70,6 +70,7 @@ public class Room
     public int maxPlayers;
     internal List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal PhotonPlayer master;
+    internal List<PhotonServer.Cached> cache = new List<PhotonServer.Cached>();
 
     public int playerCount { get { return players.Count; } }
 
@@ -101,6 +102,10 @@ public class PhotonView : UnityEngine.MonoBehaviour
         if (others.Length > 0)
         {
             PhotonServer.PrintSent(methodName, parameters, string.Join(", ", others));
+        }
+        if (target == PhotonTargets.AllBuffered)
+        {
+            PhotonServer.Buffer(PhotonNetwork.player, this, methodName, parameters);
         }
         if (target != PhotonTargets.Others)
         {
@@ -203,7 +208,7 @@ public static class PhotonNetwork
             if (match)
             {
                 Enter(r);
-                PhotonServer.Later("OnJoinedRoom");
+                PhotonServer.Joined(r);
                 return;
             }
         }
@@ -238,15 +243,22 @@ public static class PhotonNetwork
         return PhotonServer.Spawn(player, prefabName, position, rotation);
     }
 
-    public static void Destroy(PhotonView targetView) { UnityEngine.Object.Destroy(targetView.gameObject); }
+    public static void Destroy(PhotonView targetView) { Destroy(targetView.gameObject); }
 
-    public static void Destroy(GameObject targetGo) { UnityEngine.Object.Destroy(targetGo); }
+    /// <summary>Destroys a networked object; the room no longer gives it, or RPCs on it, to late joiners.</summary>
+    public static void Destroy(GameObject targetGo)
+    {
+        int id = targetGo.GetComponent<PhotonView>().viewID;
+        PhotonServer.Forget(c => c.viewID == id);
+        UnityEngine.Object.Destroy(targetGo);
+    }
 
-    /// <summary>Buffered RPCs live on the server for late joiners; the host's joiners replay none, so none are kept.</summary>
-    public static void RemoveRPCs(PhotonPlayer targetPlayer) { }
+    /// <summary>The room no longer gives the player's buffered RPCs to late joiners.</summary>
+    public static void RemoveRPCs(PhotonPlayer targetPlayer) { PhotonServer.Forget(c => c.owner == targetPlayer && c.prefab == null); }
 
     public static void DestroyPlayerObjects(PhotonPlayer targetPlayer)
     {
+        PhotonServer.Forget(c => c.owner == targetPlayer && c.prefab != null);
         foreach (PhotonView view in UnityEngine.Object.FindObjectsOfType<PhotonView>())
         {
             if (view.owner == targetPlayer)

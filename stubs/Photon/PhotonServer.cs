@@ -15,6 +15,7 @@ public static class PhotonServer
     internal static List<Room> rooms = new List<Room>();
     static List<KeyValuePair<int, Action>> callbacks = new List<KeyValuePair<int, Action>>();
     static Dictionary<int, List<object>> sent = new Dictionary<int, List<object>>();
+    static List<Cached> replay;
     static int nextPlayerId;
     static int nextViewId;
 
@@ -25,6 +26,7 @@ public static class PhotonServer
         rooms.Clear();
         callbacks.Clear();
         sent.Clear();
+        replay = null;
         nextPlayerId = 2;
         nextViewId = 1;
         PhotonNetwork.player = new PhotonPlayer(1, string.Empty);
@@ -57,6 +59,7 @@ public static class PhotonServer
     internal static void Remove(Room r, PhotonPlayer p)
     {
         r.players.Remove(p);
+        r.cache.RemoveAll(c => c.owner == p);
         if (r.master == p)
         {
             r.master = r.playerCount > 0 ? r.players[0] : null;
@@ -76,25 +79,49 @@ public static class PhotonServer
             Debug.Log("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder.");
             return null;
         }
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+        Cached spawn = new Cached { owner = owner, viewID = owner.ID * 1000 + nextViewId++, prefab = prefabName, position = position, rotation = rotation };
+        Cache.Add(spawn);
+        return Create(spawn);
+    }
+
+    static GameObject Create(Cached spawn)
+    {
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(spawn.prefab), spawn.position, spawn.rotation);
         PhotonView view = go.GetComponent<PhotonView>();
-        view.owner = owner;
-        view.viewID = owner.ID * 1000 + nextViewId++;
+        view.owner = spawn.owner;
+        view.viewID = spawn.viewID;
         return go;
     }
 
     /// <summary>An RPC from another player's client reaches this view here.</summary>
     public static void RPC(PhotonView view, string methodName, params object[] parameters) { view.Execute(methodName, parameters); }
 
+    /// <summary>
+    /// An RPC from another player's client that a later joiner gets too: one it sends AllBuffered, or
+    /// one it answers each newcomer with, as GameManager.OnPhotonPlayerConnected does.
+    /// </summary>
+    public static void BufferedRPC(PhotonView view, string methodName, params object[] parameters)
+    {
+        Buffer(view.owner, view, methodName, parameters);
+        view.Execute(methodName, parameters);
+    }
+
+    /// <summary>The local player's room keeps an RPC that a player sent on a view, for late joiners.</summary>
+    internal static void Buffer(PhotonPlayer sender, PhotonView view, string methodName, object[] parameters)
+    {
+        Cache.Add(new Cached { owner = sender, viewID = view.viewID, method = methodName, parameters = parameters });
+    }
+
     /// <summary>Another client's serialized update of its view, read by the view's scripts.</summary>
     public static void Serialize(PhotonView view, params object[] values)
     {
         PhotonStream stream = new PhotonStream(false);
         stream.data.AddRange(values);
+        sent[view.viewID] = stream.data;
         EngineHost.SendAll(view.gameObject, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
     }
 
-    /// <summary>What the local client last wrote for one of its views.</summary>
+    /// <summary>What was last sent for a view: by the local client for its own, or by another player's client.</summary>
     public static List<object> LastSent(PhotonView view)
     {
         List<object> values;
@@ -108,6 +135,32 @@ public static class PhotonServer
         {
             target[pair.Key] = pair.Value;
         }
+    }
+
+    /// <summary>
+    /// What a room keeps for late joiners: a networked instantiation (prefab set) or an RPC on a view,
+    /// from the player that owns or sent it.
+    /// </summary>
+    internal class Cached
+    {
+        internal PhotonPlayer owner;
+        internal int viewID;
+        internal string prefab;
+        internal Vector3 position;
+        internal Quaternion rotation;
+        internal string method;
+        internal object[] parameters;
+    }
+
+    static List<Cached> Cache { get { return PhotonNetwork.room == null ? new List<Cached>() : PhotonNetwork.room.cache; } }
+
+    /// <summary>The local player's room stops keeping what matches.</summary>
+    internal static void Forget(Predicate<Cached> match) { Cache.RemoveAll(match); }
+
+    /// <summary>The local client has joined a room: OnJoinedRoom on the next frame, and what the room keeps by then once the message queue runs.</summary>
+    internal static void Joined(Room r)
+    {
+        callbacks.Add(new KeyValuePair<int, Action>(EngineHost.frame + 1, () => { EngineHost.Broadcast("OnJoinedRoom"); replay = new List<Cached>(r.cache); }));
     }
 
     /// <summary>A callback sent to every active script on the next frame.</summary>
@@ -140,7 +193,7 @@ public static class PhotonServer
         return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Each frame: due callbacks; ten times a second, each own view's state goes out.</summary>
+    /// <summary>Each frame: due callbacks; a joined room's kept objects and RPCs; ten times a second, each own view's state goes out.</summary>
     static void Tick()
     {
         foreach (KeyValuePair<int, Action> c in callbacks.ToArray())
@@ -150,6 +203,11 @@ public static class PhotonServer
                 callbacks.Remove(c);
                 c.Value();
             }
+        }
+        if (replay != null && PhotonNetwork.isMessageQueueRunning)
+        {
+            Replay(replay.FindAll(c => Cache.Contains(c)));
+            replay = null;
         }
         if (EngineHost.frame % 5 != 0 || PhotonNetwork.room == null)
         {
@@ -162,6 +220,28 @@ public static class PhotonServer
                 PhotonStream stream = new PhotonStream(true);
                 EngineHost.SendAll(view.gameObject, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
                 sent[view.viewID] = stream.data;
+            }
+        }
+    }
+
+    /// <summary>Each kept instantiation is made again with the other client's last state, and each kept RPC runs on its view if that is there.</summary>
+    static void Replay(List<Cached> kept)
+    {
+        foreach (Cached c in kept)
+        {
+            if (c.prefab != null)
+            {
+                PhotonView made = Create(c).GetComponent<PhotonView>();
+                if (sent.ContainsKey(c.viewID))
+                {
+                    Serialize(made, sent[c.viewID].ToArray());
+                }
+                continue;
+            }
+            PhotonView view = Array.Find(UnityEngine.Object.FindObjectsOfType<PhotonView>(), v => v.viewID == c.viewID);
+            if (view != null)
+            {
+                view.Execute(c.method, c.parameters);
             }
         }
     }
