@@ -160,14 +160,13 @@ public static class PhotonServer
     /// <summary>The local client has joined a room: OnJoinedRoom on the next frame, and what the room keeps by then once the message queue runs.</summary>
     internal static void Joined(Room r)
     {
-        callbacks.Add(new KeyValuePair<int, Action>(EngineHost.frame + 1, () => { EngineHost.Broadcast("OnJoinedRoom"); replay = new List<Cached>(r.cache); }));
+        Later(() => { EngineHost.Broadcast("OnJoinedRoom"); replay = new List<Cached>(r.cache); });
     }
 
     /// <summary>A callback sent to every active script on the next frame.</summary>
-    internal static void Later(string callback, params object[] args)
-    {
-        callbacks.Add(new KeyValuePair<int, Action>(EngineHost.frame + 1, () => EngineHost.Broadcast(callback, args)));
-    }
+    internal static void Later(string callback, params object[] args) { Later(() => EngineHost.Broadcast(callback, args)); }
+
+    static void Later(Action action) { callbacks.Add(new KeyValuePair<int, Action>(EngineHost.frame + 1, action)); }
 
     internal static void PrintSent(string methodName, object[] parameters, string to)
     {
