@@ -29,6 +29,11 @@ public class AutomaticShotgun : Weapon
 				if (shootObject.GetComponent<Health>().team != GameManager.gameShell.playerTeam) {
 					if (shootObject.tag.Equals("Player")) {
 						shootObject.GetComponent<Health>().redTimer = 0;
+						// A pellet on another player first sends the damage done to the last one
+						if (lastHit != null && lastHit != shootObject) {
+							lastHit.GetComponent<PhotonView>().RPC("takeDamage", lastHit.GetComponent<PhotonView>().owner, damage * hits, PhotonNetwork.playerName);
+							hits = 0;
+						}
 						lastHit = shootObject;
 						hits++;
 					}

@@ -54,7 +54,7 @@ public class Crosshair : MonoBehaviour {
 
         if (factor > 0.0 && cooldown < 0f)
         {
-            factor -= Time.deltaTime * 100f;
+            factor = Mathf.Max(factor - Time.deltaTime * 100f, 0f);
 
             lines[0].localPosition = new Vector3(0, minimum + factor, 0);
             lines[1].localPosition = new Vector3(minimum + factor, 0, 0);

@@ -64,11 +64,9 @@ public class Footsteps : MonoBehaviour {
 		{
 			if (timer < 0)
 			{
-				// The int Range max is exclusive, so the last clip is never chosen. With only two
-				// clips this loop would never end.
-				int rnd = Random.Range (0, footsteps[texture].sounds.Length - 1);
+				int rnd = Random.Range (0, footsteps[texture].sounds.Length);
 				while (rnd == last)
-					rnd = Random.Range (0, footsteps[texture].sounds.Length - 1);
+					rnd = Random.Range (0, footsteps[texture].sounds.Length);
 				
 				audio.clip = footsteps[texture].sounds[rnd];
 				audio.Play();

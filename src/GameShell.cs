@@ -469,14 +469,14 @@ public abstract class GameShell : MonoBehaviour
             {
                 if ((int)teamObj == 1)
                 {
-                    // A player with a "team" value but no "kills" value makes kills null, and the
-                    // unboxing cast throws.
-                    player.customProperties.TryGetValue("kills", out kills);
+                    if (!player.customProperties.TryGetValue("kills", out kills))
+                        kills = 0;
                     redTeamPoints += (int)kills;
                 }
                 else
                 {
-                    player.customProperties.TryGetValue("kills", out kills);
+                    if (!player.customProperties.TryGetValue("kills", out kills))
+                        kills = 0;
                     blueTeamPoints += (int)kills;
                 }
             }

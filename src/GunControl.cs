@@ -15,12 +15,10 @@ public class GunControl : MonoBehaviour {
 		if (Input.GetKeyDown (KeyCode.R)) {
 			GetComponent<Animator>().SetTrigger("reload");
 			GetComponent<AudioSource>().PlayOneShot(reloadSound);
-			// Timer is set to the reload length here but nothing reads it, so firing is not
-			// blocked during a reload.
 			timer = 1.6f;
 		}
 
-		GetComponent<Animator>().SetBool("shooting", Input.GetKey(KeyCode.Space));
+		GetComponent<Animator>().SetBool("shooting", Input.GetKey(KeyCode.Space) && timer <= 0);
 		timer -= Time.deltaTime;
 	}
 }

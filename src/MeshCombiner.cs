@@ -13,8 +13,8 @@ public class MeshCombiner : MonoBehaviour {
 		for (int i = 0; i < meshFilters.Length; i++)
 		{
 			combine[i].mesh = meshFilters[i].sharedMesh; 
-			// World matrices bake each child's placement into the merged mesh's vertices.
-			combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			// Each child's placement relative to this object is baked into the merged mesh's vertices.
+			combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
 			meshFilters [i].gameObject.active = false;
 		}
 		

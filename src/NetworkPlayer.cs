@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Text.RegularExpressions;
 
 public class NetworkPlayer : Photon.MonoBehaviour {
     private Vector3 realPosition = Vector3.zero;
@@ -113,7 +114,7 @@ public class NetworkPlayer : Photon.MonoBehaviour {
     {
         for (int i = 0; i < censoredWords.Length; i++)
         {
-            message = message.Replace(censoredWords[i], "****");
+            message = Regex.Replace(message, "\\b" + censoredWords[i] + "\\b", "****", RegexOptions.IgnoreCase);
         }
 
         ChatManager.addMessage(message);

@@ -210,7 +210,7 @@ public class Saving : MonoBehaviour {
 
     public static bool hasValue(string key)
     {
-        if (getValue(key) == null)
+        if (!values.Exists(v => v.key.Equals(key)))
         {
             return false;
         }

@@ -59,9 +59,12 @@ public class Scoreboard : MonoBehaviour
             object kills = -1;
             object deaths = -1;
             object level = -1;
-            p.customProperties.TryGetValue("kills", out kills);
-            p.customProperties.TryGetValue("deaths", out deaths);
-            p.customProperties.TryGetValue("level", out level);
+            if (!p.customProperties.TryGetValue("kills", out kills))
+                kills = -1;
+            if (!p.customProperties.TryGetValue("deaths", out deaths))
+                deaths = -1;
+            if (!p.customProperties.TryGetValue("level", out level))
+                level = -1;
 
             t.FindChild("Name").GetComponent<Text>().text = p.name;
             t.FindChild("Kills").GetComponent<Text>().text = "" + (int)kills;
@@ -87,9 +90,12 @@ public class Scoreboard : MonoBehaviour
             object kills = -1;
             object deaths = -1;
             object level = -1;
-            p.customProperties.TryGetValue("kills", out kills);
-            p.customProperties.TryGetValue("deaths", out deaths);
-            p.customProperties.TryGetValue("level", out level);
+            if (!p.customProperties.TryGetValue("kills", out kills))
+                kills = -1;
+            if (!p.customProperties.TryGetValue("deaths", out deaths))
+                deaths = -1;
+            if (!p.customProperties.TryGetValue("level", out level))
+                level = -1;
 
             t.FindChild("Name").GetComponent<Text>().text = p.name;
             t.FindChild("Kills").GetComponent<Text>().text = "" + (int)kills;
@@ -112,7 +118,8 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object kills = -1;
-            p.customProperties.TryGetValue("kills", out kills);
+            if (!p.customProperties.TryGetValue("kills", out kills))
+                kills = -1;
 
             if ((int)kills > mostKills)
             {
@@ -138,7 +145,8 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object deaths = -1;
-            p.customProperties.TryGetValue("deaths", out deaths);
+            if (!p.customProperties.TryGetValue("deaths", out deaths))
+                deaths = -1;
 
             if ((int)deaths > mostDeaths)
             {
@@ -164,11 +172,13 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object k = -1;
-            p.customProperties.TryGetValue("kills", out k);
+            if (!p.customProperties.TryGetValue("kills", out k))
+                k = -1;
             object d = -1;
-            p.customProperties.TryGetValue("deaths", out d);
+            if (!p.customProperties.TryGetValue("deaths", out d))
+                d = -1;
 
-            float KDR = (float)((int)k) / (float)((int)d);
+            float KDR = (float)((int)k) / (float)Mathf.Max((int)d, 1);
 
             if (KDR > best)
             {
@@ -194,7 +204,8 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object kills = -1;
-            p.customProperties.TryGetValue("kills", out kills);
+            if (!p.customProperties.TryGetValue("kills", out kills))
+                kills = -1;
 
             if ((int)kills > mostKills)
             {
@@ -215,7 +226,8 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object deaths = -1;
-            p.customProperties.TryGetValue("deaths", out deaths);
+            if (!p.customProperties.TryGetValue("deaths", out deaths))
+                deaths = -1;
 
             if ((int)deaths > mostDeaths)
             {
@@ -236,11 +248,13 @@ public class Scoreboard : MonoBehaviour
             PhotonPlayer p = PhotonNetwork.playerList[i];
 
             object k = -1;
-            p.customProperties.TryGetValue("kills", out k);
+            if (!p.customProperties.TryGetValue("kills", out k))
+                k = -1;
             object d = -1;
-            p.customProperties.TryGetValue("deaths", out d);
+            if (!p.customProperties.TryGetValue("deaths", out d))
+                d = -1;
 
-            float KDR = (float)((int)k) / (float)((int)d);
+            float KDR = (float)((int)k) / (float)Mathf.Max((int)d, 1);
 
             if (KDR > best)
             {

@@ -18,6 +18,7 @@ public class SemiAutomaticShotgun : Weapon
 		
 		for (int i = 0; i < 5; i++) {
 			// Inaccuracy
+			direction = GameManager.gameShell.localCamera.forward;
 			direction.x += Random.Range(-recoil / 400, recoil / 400);
 			direction.y += Random.Range(-recoil / 400, recoil / 400);
 			direction.z += Random.Range(-recoil / 400, recoil / 400);
@@ -30,6 +31,11 @@ public class SemiAutomaticShotgun : Weapon
 				if (shootObject.GetComponent<Health>().team != GameManager.gameShell.playerTeam) {
 					if (shootObject.tag.Equals("Player")) {
 						shootObject.GetComponent<Health>().redTimer = 0;
+						// A pellet on another player first sends the damage done to the last one
+						if (lastHit != null && lastHit != shootObject) {
+							lastHit.GetComponent<PhotonView>().RPC("takeDamage", lastHit.GetComponent<PhotonView>().owner, damage * hits, PhotonNetwork.playerName);
+							hits = 0;
+						}
 						lastHit = shootObject;
 						hits++;
 					}

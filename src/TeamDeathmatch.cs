@@ -30,7 +30,7 @@ public class TeamDeathmatch : GameShell
             if (respawnTimer > 0)
             {
                 TimeSpan t = TimeSpan.FromSeconds(respawnTimer);
-                respawnTime.text = "Respawn (" + t.Seconds + "." + Mathf.RoundToInt(t.Milliseconds).ToString().Substring(0, 1) + "s)";
+                respawnTime.text = "Respawn (" + t.Seconds + "." + (t.Milliseconds / 100) + "s)";
             }
             else
             {
@@ -73,11 +73,11 @@ public class TeamDeathmatch : GameShell
 
         weaponControl.unscope();
 
+        PhotonNetwork.RemoveRPCs(PhotonNetwork.player);
         GameObject weaponObject = PhotonNetwork.Instantiate(weaponControl.currentWeaponName.Replace(" ", "_") + "_obj", weaponControl.currentWeapon.transform.position, weaponControl.currentWeapon.transform.rotation, 0);
         weaponObject.GetComponent<PhotonView>().RPC("drop", PhotonTargets.AllBuffered, weaponControl.currentWeapon.ammo, weaponControl.currentWeapon.clipAmmo, weaponControl.skins[weaponControl.weaponIndex]);
         pv.RPC("spawnRagdoll", PhotonTargets.All, player.position, player.rotation, -GameManager.getPlayerTransformByName(killer).right, Saving.getValue("character"));
 
-        PhotonNetwork.RemoveRPCs(PhotonNetwork.player);
         PhotonNetwork.Destroy(pv);
 
         GameManager.instance.deathCamera.SetActive(true);

@@ -87,19 +87,17 @@ public class WeaponControl : MonoBehaviour {
 					Transform shootObject;
 					Vector3 shootHit;
 					shootObject = FindClosestHitObject(ray, out shootHit, 20);
-					if (shootObject != null) {
-						if (shootObject.CompareTag("Weapon")) {
-							GameManager.gameShell.pickupText.gameObject.SetActive(true);
-							GameManager.gameShell.pickupText.text = "Pickup " + shootObject.name.Replace("_", " ").Replace("obj", string.Empty).Replace("(Clone)", string.Empty);
-							groundWeapon = shootObject;
-						} else {
-							GameManager.gameShell.pickupText.text = string.Empty;
-							GameManager.gameShell.pickupText.gameObject.SetActive(false);
-							groundWeapon = null;
-						}
-
-						rayTimer = rayRefresh;
+					if (shootObject != null && shootObject.CompareTag("Weapon")) {
+						GameManager.gameShell.pickupText.gameObject.SetActive(true);
+						GameManager.gameShell.pickupText.text = "Pickup " + shootObject.name.Replace("_", " ").Replace("obj", string.Empty).Replace("(Clone)", string.Empty);
+						groundWeapon = shootObject;
+					} else {
+						GameManager.gameShell.pickupText.text = string.Empty;
+						GameManager.gameShell.pickupText.gameObject.SetActive(false);
+						groundWeapon = null;
 					}
+
+					rayTimer = rayRefresh;
 				} else
 					rayTimer -= Time.deltaTime;
 			} else {
@@ -138,11 +136,10 @@ public class WeaponControl : MonoBehaviour {
 
 	public void switchWeapon() {
 		if (weaponIndex == weapons.Length - 1) {
-			weaponIndex = 0;
+			switchWeapon(0);
 		} else {
-			weaponIndex++;
+			switchWeapon(weaponIndex + 1);
 		}
-		switchWeapon(weaponIndex);
 	}
 
 	[PunRPC]

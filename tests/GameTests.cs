@@ -110,6 +110,18 @@ public class GameTests
     }
 
     [Fact]
+    public void G3_ShotgunPelletsDamageEachEnemyTheyHit()
+    {
+        foreach (string shotgun in new[] { "AA12", "Remington" })
+        {
+            Play p = Armed(shotgun);
+            string shot = p.Do("join Carl 2", "move Bob -10 0 -0.7", "move Carl -10 0 0.7", "wait 0.5", "press FireBtn", "release FireBtn");
+            Assert.Matches(@"takeDamage\(\d+, Alice\) -> Carl", shot);
+            Assert.Matches(@"takeDamage\(\d+, Alice\) -> Bob", shot);
+        }
+    }
+
+    [Fact]
     public void G4_TappingTheActiveSlotReloads()
     {
         Play p = Match();
@@ -319,7 +331,9 @@ public class GameTests
     public void G13_TwentyKillsAfterTwentySecondsEndTheMatchWithItsRewards()
     {
         Play p = Match();
-        string screen = p.Do("join Bob 2", "score Bob 19 0", "wait 20", "hit Bob 100", "screen");
+        // Dan is in the room but has set no properties yet; Carl's KDR counts his 0 deaths as 1.
+        PhotonServer.Join("Dan", new Hashtable());
+        string screen = p.Do("join Bob 2", "join Carl 2", "score Bob 19 1", "score Carl 1 0", "wait 20", "hit Bob 100", "screen");
         foreach (string shown in new[] { "Winner: <color=#0DAEFFFF>Blue Team</color> wins!",
             "Awards: Most Kills - <color=#0DAEFFFF>Bob</color>\nMost Deaths - <color=#FF1F1FFF>Alice</color>\nHighest KDR - <color=#0DAEFFFF>Bob</color>",
             "GoldEarned: +4 Match Bonus\n\n", "TotalGold: 79", "RankEarned: +3 Match Bonus", "RankProgressText: 33xp", "Scoreboard, GameOver\n" })
@@ -364,7 +378,7 @@ public class GameTests
         Assert.Contains("panels: \n", screen);
         Assert.True(before == null && Me != null && GameManager.gameShell.inProgress);
         Assert.Equal(0, PhotonNetwork.player.customProperties["kills"]);
-        Assert.Equal("82", Saving.getValue("coins"));
+        Assert.Equal("84", Saving.getValue("coins"));
 
         // The master killed by the deciding kill; the new avatar is made on a network tick frame.
         p = Match();
@@ -505,6 +519,8 @@ public class GameTests
         Assert.Contains("reload", gun.GetComponent<Animator>().triggers);
         Assert.Equal("GunReload", gun.GetComponent<AudioSource>().lastPlayed.name);
         p.Do("key Space");
+        Assert.False(gun.GetComponent<Animator>().GetBool("shooting"));
+        p.Do("wait 1.6", "key Space");
         Assert.True(gun.GetComponent<Animator>().GetBool("shooting"));
         p.Do("wait 0.02");
         Assert.False(gun.GetComponent<Animator>().GetBool("shooting"));
@@ -527,7 +543,7 @@ public class GameTests
         Saving.incrementValue("kills", 2);
         Saving.incrementValue("kills", 3);
         Assert.Equal(new[] { "ab", "5" }, new[] { Saving.getValue("tags"), Saving.getValue("kills") });
-        Assert.True(Saving.hasValue("never set"));
+        Assert.True(Saving.hasValue("tags") && !Saving.hasValue("never set"));
         Assert.InRange(GameManager.GetCurrentUnixTimestampSeconds() - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -1, 0);
         Assert.InRange(GameManager.GetCurrentUnixTimestampMillis() / 1000 - GameManager.GetCurrentUnixTimestampSeconds(), -1, 0);
         Assert.Equal("Little Town", GameManager.instance.getRandomMap());

@@ -426,6 +426,7 @@ namespace UnityEngine
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation); } }
+        public Matrix4x4 worldToLocalMatrix { get { return Matrix4x4.TRS(Quaternion.Inverse(rotation) * -position, Quaternion.Inverse(rotation)); } }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 

@@ -130,11 +130,15 @@ namespace UnityEngine
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 point) { return rotation * point + translation; }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) { return TRS(a.MultiplyPoint3x4(b.translation), a.rotation * b.rotation); }
     }
 
     public static class Mathf
     {
         public static int Abs(int i) { return Math.Abs(i); }
+        public static int Max(int a, int b) { return Math.Max(a, b); }
+        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
