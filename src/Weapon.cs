@@ -28,21 +28,21 @@ public abstract class Weapon : MonoBehaviour {
 
     public void shoot()
     {
-        Vector3 blue = GameManager.gameShell.localCamera.forward;
-        blue.x += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
-        blue.y += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
-        blue.z += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
+        Vector3 direction = GameManager.gameShell.localCamera.forward;
+        direction.x += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
+        direction.y += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
+        direction.z += Random.Range(-GameManager.crosshair.factor/200f, GameManager.crosshair.factor/200f);
 
-        Ray ray = new Ray(GameManager.gameShell.localCamera.transform.position, blue);
+        Ray ray = new Ray(GameManager.gameShell.localCamera.transform.position, direction);
 
-        Vector3 blah;
-        Transform camera;
-        camera = FindClosestHitObject(ray, out blah, (int) range);
-        if (camera != null)
+        Vector3 shootHit;
+        Transform shootObject;
+        shootObject = FindClosestHitObject(ray, out shootHit, (int) range);
+        if (shootObject != null)
         {
-            if (camera.tag.Equals("Player"))
+            if (shootObject.tag.Equals("Player"))
             {
-                camera.GetComponent<PhotonView>().RPC("takeDamage", camera.GetComponent<PhotonView>().owner, damage, PhotonNetwork.player.name);
+                shootObject.GetComponent<PhotonView>().RPC("takeDamage", shootObject.GetComponent<PhotonView>().owner, damage, PhotonNetwork.player.name);
             }
         }
     }
@@ -54,9 +54,8 @@ public abstract class Weapon : MonoBehaviour {
         float distance = 0;
         hitPoint = Vector3.zero;
 
-        foreach (var t in hits)
+        foreach (RaycastHit hit in hits)
         {
-            RaycastHit hit = t;
             if (hit.transform != transform)
             {
                 if (closestHit == null || hit.distance < distance)
