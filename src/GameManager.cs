@@ -42,7 +42,7 @@ public class GameManager : MonoBehaviour
         instance = this;
 
         this.gameObject.AddComponent(typeof(TeamDeathmatch));
-        gameShell = (TeamDeathmatch)this.GetComponent<TeamDeathmatch>();
+        gameShell = this.GetComponent<TeamDeathmatch>();
         gameShell.init();
 
         PhotonNetwork.isMessageQueueRunning = true;
@@ -54,12 +54,12 @@ public class GameManager : MonoBehaviour
 
             // Team numbers are counted before this client's own "team" property is set, so the
             // master client is not yet counted in either team.
-            int blue = getTeamCount(1);
-            int red = getTeamCount(2);
+            int red = getTeamCount(1);
+            int blue = getTeamCount(2);
 
             int team = 2;
             // Ties go to team 1, so the first player into an empty room always lands on team 1.
-            if (red >= blue)
+            if (blue >= red)
             {
                 team = 1;
             }
