@@ -9,7 +9,7 @@ public class Saving : MonoBehaviour {
     private bool newPlayer = false;
 
     public static string savePath;
-    public static string savePath2;
+    public static string checksumPath;
     public static List<SaveValue> values = new List<SaveValue>();
     public static string playerName = string.Empty;
     public static bool hacked = false;
@@ -20,7 +20,7 @@ public class Saving : MonoBehaviour {
         justUpdated = false;
         values.Clear();
         savePath = Application.persistentDataPath + "/data.bin";
-        savePath2 = Application.persistentDataPath + "/load.bin";
+        checksumPath = Application.persistentDataPath + "/load.bin";
         if (!File.Exists(savePath))
         {
             File.Create(savePath).Close();
@@ -28,7 +28,7 @@ public class Saving : MonoBehaviour {
             newPlayer = true;
         }
 
-        if (!File.Exists(savePath2))
+        if (!File.Exists(checksumPath))
         {
             if (PlayerPrefs.HasKey("updated"))
             {
@@ -40,7 +40,7 @@ public class Saving : MonoBehaviour {
                 justUpdated = true;
                 PlayerPrefs.SetString("updated", "true");
             }
-            File.Create(savePath2).Close();
+            File.Create(checksumPath).Close();
         }
     }
 
@@ -118,14 +118,14 @@ public class Saving : MonoBehaviour {
         string[] charactersList = weaponData.Split(",".ToCharArray());
 
         GameObject skinObject = GameObject.Find("Skins");
-        StoreItem[] skins2 = skinObject.GetComponents<StoreItem>();
+        StoreItem[] characterItems = skinObject.GetComponents<StoreItem>();
         for (int n = 0; n < charactersList.Length; n++)
         {
             if (charactersList[n].Equals(string.Empty))
             {
                 continue;
             }
-            foreach (StoreItem si in skins2)
+            foreach (StoreItem si in characterItems)
             {
                 if (si.name.Equals(charactersList[n]))
                 {
@@ -238,7 +238,7 @@ public class Saving : MonoBehaviour {
 
         if (!justUpdated)
         {
-            string check = File.ReadAllText(savePath2);
+            string check = File.ReadAllText(checksumPath);
             if (!generateChecksum().Equals(check) && !justUpdated)
             {
                 print("HACKER!!");
@@ -310,7 +310,7 @@ public class Saving : MonoBehaviour {
         // The whole text is encoded once, since loadGame decodes the file in one piece.
         writer.Write(base64Encode(data));
         writer.Close();
-        writer = new StreamWriter(savePath2);
+        writer = new StreamWriter(checksumPath);
         writer.Write(generateChecksum());
         writer.Close();
     }
