@@ -7,14 +7,14 @@ public class Health : MonoBehaviour {
     public float maxHealth = 100f;
     private bool dead = false;
     public int team = -1;
-    private Material cube;
+    private Material bodyMaterial;
     public float redTimer = 5f;
     private float redLength = 5f;
     private float lastDamage;
     void Start()
     {
         photonView = GetComponent<PhotonView>();
-        cube = transform.GetChild(0).GetChild(1).gameObject.GetComponent<SkinnedMeshRenderer>().material;
+        bodyMaterial = transform.GetChild(0).GetChild(1).gameObject.GetComponent<SkinnedMeshRenderer>().material;
         blood = GameObject.Find("Blood").GetComponent<Image>();
     }
 
@@ -23,7 +23,7 @@ public class Health : MonoBehaviour {
         if (redTimer < redLength)
         {
             redTimer += Time.deltaTime * 3;
-            cube.color = new Color(1f, 255f*(redTimer/redLength) / 255f, 255f * (redTimer / redLength) / 255f);
+            bodyMaterial.color = new Color(1f, 255f*(redTimer/redLength) / 255f, 255f * (redTimer / redLength) / 255f);
         }
 
 
@@ -120,7 +120,7 @@ public class Health : MonoBehaviour {
         GameManager.gameShell.updateScoreBars();
     }
 
-    public void addDeath(string shooter)
+    public void addDeath(string playerName)
     {
         foreach(PhotonPlayer pp in PhotonNetwork.playerList)
         {
@@ -128,16 +128,15 @@ public class Health : MonoBehaviour {
             {
                 continue;
             }
-            if (pp.name.Equals(shooter))
+            if (pp.name.Equals(playerName))
             {
                 if (pp.customProperties == null)
                 {
                     return;
                 }
-                Hashtable kills = pp.customProperties;
-                Hashtable setKills = pp.customProperties;
-                setKills["deaths"] = ((int) kills["deaths"] + 1);
-                pp.SetCustomProperties(setKills);
+                Hashtable properties = pp.customProperties;
+                properties["deaths"] = ((int) properties["deaths"] + 1);
+                pp.SetCustomProperties(properties);
             }
         }
     }
@@ -156,10 +155,9 @@ public class Health : MonoBehaviour {
                 {
                     return;
                 }
-                Hashtable kills = pp.customProperties;
-                Hashtable setKills = pp.customProperties;
-                setKills["kills"] = ((int )kills["kills"]+1);
-                pp.SetCustomProperties(setKills);
+                Hashtable properties = pp.customProperties;
+                properties["kills"] = ((int )properties["kills"]+1);
+                pp.SetCustomProperties(properties);
                 if (photonView == null)
                 {
                     return;
