@@ -1,10 +1,6 @@
 using UnityEngine;
 
 public class Ranking : MonoBehaviour {
-    public Ranking()
-    {
-    }
-
     public static float progressionRate = 1.2f;
     public static float levelOne = 30f;
     public static int maxLevel = 60;
@@ -37,20 +33,19 @@ public class Ranking : MonoBehaviour {
         
         if(level == 1)
             return (int)(levelOne);
-        float test = levelOne;
+        float xp = levelOne;
 
         for(int i = 1; i < level; i++)
         {
-            test = test * progressionRate;
+            xp = xp * progressionRate;
         }
         
-        return Mathf.RoundToInt(test);
+        return Mathf.RoundToInt(xp);
     }
 
     public static int xpForNextLevel(int level)
     {
-        int toNextLevel = xpForLevel(level + 1);
-        return toNextLevel;
+        return xpForLevel(level + 1);
     }
 
     public static int xpToNextLevel(int level, int xp)
@@ -58,7 +53,6 @@ public class Ranking : MonoBehaviour {
         if(level >= maxLevel)
             return 0;
 
-        int tempLevel = level + 1;
-        return xpForLevel(tempLevel) - xp;
+        return xpForLevel(level + 1) - xp;
     }
 }

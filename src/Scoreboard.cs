@@ -4,10 +4,6 @@ using UnityEngine.UI;
 
 public class Scoreboard : MonoBehaviour
 {
-    public Scoreboard()
-    {
-    }
-
     void Start()
     {
 

@@ -4,10 +4,6 @@ using System;
 
 public class TeamDeathmatch : GameShell
 {
-    public TeamDeathmatch()
-    {
-    }
-
     public override void init()
     {
         respawnWait = 5f;
