@@ -11,8 +11,6 @@ public class MenuHandler : MonoBehaviour {
     public static Transform menus;
     public static MenuHandler instance;
 
-    private static Dictionary<string, int> kk;
-
     void Awake()
     {
         PhotonNetwork.autoJoinLobby = true;
@@ -44,8 +42,6 @@ public class MenuHandler : MonoBehaviour {
     {
         Hashtable expectedCustomRoomProperties = new Hashtable() { { "map", map } };
         print("join map: " + map);
-        string[] castedProperties = new string[] { "map" };
-        RoomOptions roomOptions = new RoomOptions() { customRoomPropertiesForLobby = castedProperties, customRoomProperties = expectedCustomRoomProperties, isVisible = true, maxPlayers = 6 };
         PhotonNetwork.JoinRandomRoom(expectedCustomRoomProperties, 6);
     }
 
@@ -55,9 +51,8 @@ public class MenuHandler : MonoBehaviour {
 
         Hashtable expectedCustomRoomProperties = new Hashtable() { { "map", map } };
         print("join map: " + map);
-        string[] castedProperties = new string[] { "map" };
-        RoomOptions roomOptions = new RoomOptions() { customRoomPropertiesForLobby = castedProperties, customRoomProperties = expectedCustomRoomProperties, isVisible = true, maxPlayers = 6 };
-        Hashtable creatingHashtable = new Hashtable() { { "map", map } };
+        string[] lobbyProperties = new string[] { "map" };
+        RoomOptions roomOptions = new RoomOptions() { customRoomPropertiesForLobby = lobbyProperties, customRoomProperties = expectedCustomRoomProperties, isVisible = true, maxPlayers = 6 };
         PhotonNetwork.CreateRoom(null, roomOptions, TypedLobby.Default);
     }
 
