@@ -191,7 +191,7 @@ public abstract class GameShell : MonoBehaviour
                     Transform temp = weap.groundWeapon;
                     // This reverses the prefab naming. For example, "AK_47_obj(Clone)" becomes "AK
                     // 47".
-                    string nextWeapon = weap.groundWeapon.name.Replace("_", " ").Replace("obj", string.Empty).Replace("(Clone)", string.Empty).TrimEnd(new char[0]);
+                    string nextWeapon = weap.groundWeapon.name.Replace("_", " ").Replace("obj", string.Empty).Replace("(Clone)", string.Empty).TrimEnd();
                     string nextSkin = weap.groundWeapon.GetComponent<DroppedGun>().skin;
                     string[] newWeaps;
                     string[] newSkins;
@@ -434,7 +434,7 @@ public abstract class GameShell : MonoBehaviour
         xpText.text = xpToNextLevel + "xp";
         rankIcon.sprite = Ranking.getRankIcon(Saving.getValue("level"));
         // The bar is 119.85 units wide when full. For example, 50 of 100 XP gives about 59.9.
-        rankBar.GetComponent<RectTransform>().sizeDelta = new Vector3(((float)(userXp / ((float)Ranking.xpForNextLevel(int.Parse(Saving.getValue("level"))))) * 119.85f), 34);
+        rankBar.GetComponent<RectTransform>().sizeDelta = new Vector3(userXp / (float)Ranking.xpForNextLevel(int.Parse(Saving.getValue("level"))) * 119.85f, 34);
     }
 
     /// <summary>
@@ -484,9 +484,9 @@ public abstract class GameShell : MonoBehaviour
         blueTeamScore.transform.GetChild(1).GetComponent<Text>().text = blueTeamPoints + " Points";
         redTeamScore.transform.GetChild(1).GetComponent<Text>().text = redTeamPoints + " Points";
         blueTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta =
-            new Vector3((((float)blueTeamPoints / (float)pointsToWin)) * 150, 36.4f);
+            new Vector3((float)blueTeamPoints / pointsToWin * 150, 36.4f);
         redTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta =
-            new Vector3((((float)redTeamPoints / (float)pointsToWin)) * 150, 36.4f);
+            new Vector3((float)redTeamPoints / pointsToWin * 150, 36.4f);
         // Only the master client declares a winner, and only after the first 20 seconds, when
         // timeRemaining drops below 280. The end is sent as a buffered RPC so late joiners get it
         // too.
@@ -512,8 +512,8 @@ public abstract class GameShell : MonoBehaviour
         blueTeamPoints = 0;
         blueTeamScore.transform.GetChild(1).GetComponent<Text>().text = blueTeamPoints + " Points";
         redTeamScore.transform.GetChild(1).GetComponent<Text>().text = redTeamPoints + " Points";
-        blueTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector3((((float)blueTeamPoints / (float)pointsToWin)) * 150, 36.4f);
-        redTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector3((((float)redTeamPoints / (float)pointsToWin)) * 150, 36.4f);
+        blueTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector3((float)blueTeamPoints / pointsToWin * 150, 36.4f);
+        redTeamScore.transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector3((float)redTeamPoints / pointsToWin * 150, 36.4f);
     }
 
     /// <summary>

@@ -50,10 +50,10 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
       {
           newPos = Vector3.zero;
           int num = (int)(transform.position.x - m_StartPos.x);
-          num = Mathf.Clamp((int)((float)num / (MovementRange / 100f)), -100, 100);
+          num = Mathf.Clamp((int)(num / (MovementRange / 100f)), -100, 100);
           newPos.x = num;
           num = (int)(transform.position.y - m_StartPos.y);
-          num = Mathf.Clamp((int)((float)num / (MovementRange / 100f)), -100, 100);
+          num = Mathf.Clamp((int)(num / (MovementRange / 100f)), -100, 100);
           newPos.y = num;
 
           Vector3 lastPosition = new Vector3(Mathf.Clamp(-newPos.y/10, -10, 10), 0, Mathf.Clamp(newPos.x/10, -10, 10));

@@ -226,7 +226,7 @@ public class NetworkPlayer : Photon.MonoBehaviour {
             GameObject.Find("Winner").GetComponent<Text>().text = "Tie!";
         else
             GameObject.Find("Winner").GetComponent<Text>().text = "<color=#0DAEFFFF>Blue Team</color> wins!";
-        GameObject.Find("Awards").GetComponent<Text>().text = "Most Kills - " + Scoreboard.getMostKills() + "\nMost Deaths - " + Scoreboard.getMostDeaths() + "\nHighest KDR - " + Scoreboard.getHighestKDR(); ;
+        GameObject.Find("Awards").GetComponent<Text>().text = "Most Kills - " + Scoreboard.getMostKills() + "\nMost Deaths - " + Scoreboard.getMostDeaths() + "\nHighest KDR - " + Scoreboard.getHighestKDR();
 
         PhotonView pv = GetComponent<PhotonView>();
 
@@ -296,7 +296,7 @@ public class NetworkPlayer : Photon.MonoBehaviour {
         GameObject.Find("RankIconGO").GetComponent<Image>().sprite = Ranking.getRankIcon(Saving.getValue("level"));
         GameObject.Find("RankProgressText").GetComponent<Text>().text = Ranking.xpToNextLevel(int.Parse(Saving.getValue("level")), GameManager.gameShell.tempXP) + "xp";
         int currentProgression = GameManager.gameShell.tempXP + int.Parse(Saving.getValue("xp"));
-        GameObject.Find("RankProgress").GetComponent<RectTransform>().sizeDelta = new Vector3(((float)currentProgression / (float)Ranking.xpForNextLevel(int.Parse(Saving.getValue("level")))) * 300, 66);
+        GameObject.Find("RankProgress").GetComponent<RectTransform>().sizeDelta = new Vector3((float)currentProgression / Ranking.xpForNextLevel(int.Parse(Saving.getValue("level"))) * 300, 66);
 
         if (AdColony.IsV4VCAvailable(MyV4VC.instance.zoneId))
         {

@@ -174,7 +174,7 @@ public class Scoreboard : MonoBehaviour
             if (!p.customProperties.TryGetValue("deaths", out d))
                 d = -1;
 
-            float KDR = (float)((int)k) / (float)Mathf.Max((int)d, 1);
+            float KDR = (float)((int)k) / Mathf.Max((int)d, 1);
 
             if (KDR > best)
             {
@@ -250,7 +250,7 @@ public class Scoreboard : MonoBehaviour
             if (!p.customProperties.TryGetValue("deaths", out d))
                 d = -1;
 
-            float KDR = (float)((int)k) / (float)Mathf.Max((int)d, 1);
+            float KDR = (float)((int)k) / Mathf.Max((int)d, 1);
 
             if (KDR > best)
             {
