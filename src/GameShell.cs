@@ -188,7 +188,7 @@ public abstract class GameShell : MonoBehaviour
                     // The drop is sent as a buffered RPC, so late joiners also see the dropped gun
                     // with its ammo, clip and skin.
                     old.GetComponent<PhotonView>().RPC("drop", PhotonTargets.AllBuffered, weap.currentWeapon.ammo, weap.currentWeapon.clipAmmo, weap.skins[weap.weaponIndex]);
-                    Transform temp = weap.groundWeapon;
+                    Transform pickup = weap.groundWeapon;
                     // This reverses the prefab naming. For example, "AK_47_obj(Clone)" becomes "AK
                     // 47".
                     string nextWeapon = weap.groundWeapon.name.Replace("_", " ").Replace("obj", string.Empty).Replace("(Clone)", string.Empty).TrimEnd();
@@ -213,8 +213,8 @@ public abstract class GameShell : MonoBehaviour
                     localPlayer.GetComponent<PhotonView>().RPC("setWeapons", PhotonTargets.All, newWeaps, newSkins, weap.weaponIndex);
                     // The removal is sent to the pickup's owner, and the object is hidden locally
                     // right away so it cannot be picked up again before that arrives.
-                    temp.GetComponent<PhotonView>().RPC("remove", temp.GetComponent<PhotonView>().owner);
-                    temp.gameObject.SetActive(false);
+                    pickup.GetComponent<PhotonView>().RPC("remove", pickup.GetComponent<PhotonView>().owner);
+                    pickup.gameObject.SetActive(false);
                     weap.nearWeapon = false;
                     weap.groundWeapon = null;
                     // The ammo is applied after setWeapons, so getWeapon can find the new weapon.

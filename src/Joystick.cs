@@ -56,12 +56,12 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
           num = Mathf.Clamp((int)(num / (MovementRange / 100f)), -100, 100);
           newPos.y = num;
 
-          Vector3 lastPosition = new Vector3(Mathf.Clamp(-newPos.y/10, -10, 10), 0, Mathf.Clamp(newPos.x/10, -10, 10));
+          Vector3 movement = new Vector3(Mathf.Clamp(-newPos.y/10, -10, 10), 0, Mathf.Clamp(newPos.x/10, -10, 10));
 
-          lastPosition *= Time.smoothDeltaTime;
-          lastPosition = target.TransformDirection(lastPosition);
+          movement *= Time.smoothDeltaTime;
+          movement = target.TransformDirection(movement);
           footsteps.walk = 0.2f;
-          cc.Move(lastPosition);
+          cc.Move(movement);
 
       }
 
