@@ -11,9 +11,9 @@ public class ChatManager : MonoBehaviour {
     void Start()
     {
         GameObject chatObject = GameObject.Find("Chat");
-        for (int c = 0; c < chatObject.transform.childCount; c++)
+        for (int i = 0; i < chatObject.transform.childCount; i++)
         {
-            chatMessages[c] = chatObject.transform.GetChild(c).GetComponent<Text>();
+            chatMessages[i] = chatObject.transform.GetChild(i).GetComponent<Text>();
         }
     }
 
@@ -24,16 +24,16 @@ public class ChatManager : MonoBehaviour {
             return;
         }
 
-        for (int g = 0; g < timers.Count; g++)
+        for (int i = 0; i < timers.Count; i++)
         {
-            if(timers[g] < 0)
+            if(timers[i] < 0)
             {
-                timers.RemoveAt(g);
-                messages.RemoveAt(g);
+                timers.RemoveAt(i);
+                messages.RemoveAt(i);
                 refreshText();
                 continue;
             }
-            timers[g] -= Time.deltaTime;
+            timers[i] -= Time.deltaTime;
         }
 
     }
@@ -45,18 +45,18 @@ public class ChatManager : MonoBehaviour {
             text.text = string.Empty;
         }
         
-        int h = 0;
-        for (int g = messages.Count - 1; g >= 0; g--)
+        int line = 0;
+        for (int i = messages.Count - 1; i >= 0; i--)
         {
-            chatMessages[h].text = messages[g];
-            h++;
+            chatMessages[line].text = messages[i];
+            line++;
         }
 
     }
 
     public static void addMessage(string message)
     {
-        if (messages.Count >= 4)
+        if (messages.Count >= chatMessages.Length)
         {
             messages.RemoveAt(0);
             timers.RemoveAt(0);
