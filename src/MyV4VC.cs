@@ -47,9 +47,6 @@ public class MyV4VC : MonoBehaviour
                 AdColony.ShowV4VC(postPopup, zoneID);
             }
         }
-        else
-        {
-        } 
     }
 
     void OnVideoFinished(bool ad_was_shown)
@@ -63,10 +60,6 @@ public class MyV4VC : MonoBehaviour
             Saving.incrementValue("coins", 2);
             Saving.saveGame();
             MenuHandler.instance.refreshInfo();
-        }
-        else
-        {
-            
         }
     }
 }
