@@ -7,14 +7,14 @@ public class StoreWeapon : StoreItem
     public float fireRate;
     public float range;
 
-    /// <summary>
-    /// Unity runs this Start instead of StoreItem's, so weapons never fill subItems from a child.
-    /// </summary>
     void Awake()
     {
         name = this.transform.name;
     }
 
+    /// <summary>
+    /// Unity runs this Start instead of StoreItem's, so weapons never fill subItems from a child.
+    /// </summary>
     void Start()
     {
         name = this.transform.name;
