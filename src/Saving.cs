@@ -221,14 +221,14 @@ public class Saving : MonoBehaviour {
     {
         values.Clear();
         string str = File.ReadAllText(savePath);
-        string[] s = base64Decode(str).Split("/".ToCharArray());
-        foreach (string a in s)
+        string[] entries = base64Decode(str).Split("/".ToCharArray());
+        foreach (string entry in entries)
         {
-            if (a.Equals(string.Empty))
+            if (entry.Equals(string.Empty))
             {
                 continue;
             }
-            string[] args = a.Split("=".ToCharArray());
+            string[] args = entry.Split("=".ToCharArray());
             if (args.Length < 2)
             {
                 continue;
